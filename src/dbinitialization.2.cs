@@ -1,0 +1,8 @@
+using UnityEngine;
+using Mono.Data.Sqlite;
+
+/// <summary>
+/// Empty component; it declares no fields or methods.
+/// </summary>
+public class dbinitialization : MonoBehaviour {
+}
