@@ -4,5 +4,5 @@ using Mono.Data.Sqlite;
 /// <summary>
 /// Empty component; it declares no fields or methods.
 /// </summary>
-public class dbinitialization : MonoBehaviour {
+public partial class dbinitialization : MonoBehaviour {
 }
