@@ -245,6 +245,60 @@ public partial class dbinitialization : MonoBehaviour {
 		}
 		
 	}
+
+	//Curvas de referencia de la marcha (las columnas de curvas de valoracionMarchaPatron)
+	void CreateMarchaGraphPatron(IDbConnection dbconn){
+		if(dbconnection.TableExists("valoracionMarchaGraficasPatron")) return;
+
+		string[] curves = { "cadera", "rodilla", "tobillo", "caderaSagitalCinematic", "rodillaSagitalCinematic", "tobilloSagitalCinematic",
+			"caderaFrontalCinematic", "rodillaFrontalCinematic", "tobilloFrontalCinematic", "tiempo" };
+		CreateCurveTable(dbconn, "valoracionMarchaGraficasPatron", "edad", curves);
+	}
+
+	//Curvas cinematicas de referencia, una por serie de la pantalla de resultados
+	void CreateMarchaGraphPatronKinematics(IDbConnection dbconn){
+		if(dbconnection.TableExists("valoracionMarchaKinematics")) return;
+
+		string[] curves = { "trunkObliquity", "trunkTilt", "trunRotation", "pelvicObliquity", "pelvicTilt", "pelvicRotation", "abAdCadera",
+			"caderaSagitalCinematic", "valVarRodilla", "rodillaSagitalCinematic", "cadera", "rodilla", "tobillo" };
+		CreateCurveTable(dbconn, "valoracionMarchaKinematics", "anios", curves);
+	}
+
+	/// <summary>
+	/// A table of ";"-separated curves, a left and a right column per name, with a mean row (tipo
+	/// 0) and a deviation row (tipo 1) per age band. The first commit has no reference curves: the
+	/// rows for age band 10, the only one read, hold the placeholder curve "0;0".
+	/// </summary>
+	void CreateCurveTable(IDbConnection dbconn, string table, string ageColumn, string[] curves){
+		string columns = "", definitions = "";
+		foreach (string curve in curves) {
+			columns += ", '" + curve + "Izq', '" + curve + "Der'";
+			definitions += ", '" + curve + "Izq' TEXT, '" + curve + "Der' TEXT";
+		}
+
+		IDbCommand dbcmd = dbconn.CreateCommand();
+		dbcmd.CommandText = "CREATE TABLE '" + table + "' ('id' INTEGER PRIMARY KEY AUTOINCREMENT, '" + ageColumn + "' INTEGER, 'tipo' INTEGER" + definitions + ")";
+		dbcmd.ExecuteNonQuery();
+
+		for (int tipo = 0; tipo < 2; tipo++) {
+			dbcmd = dbconn.CreateCommand();
+			dbcmd.CommandText = "INSERT INTO '" + table + "' ('" + ageColumn + "', 'tipo'" + columns + ") VALUES (10, $tipo" + string.Concat(System.Linq.Enumerable.Repeat(", $curve", curves.Length * 2)) + ")";
+
+			IDbDataParameter param = dbcmd.CreateParameter();
+			param.DbType = DbType.Int32;
+			param.ParameterName = "tipo";
+			param.Value = tipo;
+			dbcmd.Parameters.Add(param);
+
+			param = dbcmd.CreateParameter();
+			param.DbType = DbType.String;
+			param.ParameterName = "curve";
+			param.Value = "0;0";
+			dbcmd.Parameters.Add(param);
+
+			dbcmd.ExecuteNonQuery();
+		}
+	}
 	
 
 }
