@@ -148,11 +148,13 @@ public class nuevoUsuario : MonoBehaviour
 
     /// <summary>
     /// Resetting the value to 0 after clearing keeps the selection inside the new, possibly shorter
-    /// list.
+    /// list. A placeholder at index 0 keeps day numbers at their own index, as insertPatient reads
+    /// them.
     /// </summary>
     public void clearDay()
     {
         ddDia.ClearOptions();
+        ddDia.options.Add(new TMP_Dropdown.OptionData("Día"));
         ddDia.value = 0;
     }
 
