@@ -119,7 +119,7 @@ namespace Example
             MarchController march = Obj("MarchController").AddComponent<MarchController>();
             Wire(march, "avatarController", avatar);
             Btn("bStart", march.StartRecordingValues);
-            Btn("bStop", () => Send(march, "buttonStopRecording"));
+            Btn("bStop", march.buttonStopRecording);
         }
 
         void Repetitions()

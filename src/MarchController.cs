@@ -165,6 +165,27 @@ public class MarchController : MonoBehaviour {
         return true;
     }
 
+    // Stop button: analyses the recording and, when that succeeds, keeps it as a repetition of the
+    // current exercise and shows the results between exercises
+    public void buttonStopRecording() {
+
+        // The raw frames are taken before the analysis changes them.
+        string cameraData = new Repeticion(frameList).ToString();
+        string resultInfo;
+        List<float> parameEspacioTemporales;
+        List<ParamCinem> paramCinem;
+
+        if (StopRecordingValues(out resultInfo, out parameEspacioTemporales, out paramCinem))
+        {
+            Game_settings gs = Game_settings.game_Settings;
+            Exercise exercise = gs.gs_exercise_results[gs.gs_id_exercise];
+            exercise.resultRepetitionList.Add(new ResultsGait(gs.patientActive.idPatient, cameraData, string.Join(";", parameEspacioTemporales), exercise.resultRepetitionList.Count, gs.session, parameEspacioTemporales, paramCinem));
+            exercise.repDone = true;
+            Debug.Log(resultInfo);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("S5ResultadosEntreEjercicios");
+        }
+    }
+
 
     // Angles and movements
     public void AddBoneInformation() {

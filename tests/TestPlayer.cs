@@ -11,11 +11,12 @@ namespace Tests
 {
     /// <summary>
     /// The start, as a user runs it, in a folder of its own: the database and the files the screens
-    /// write land there.
+    /// write land there, and what it prints goes to Output.
     /// </summary>
     public sealed class TestPlayer : IDisposable
     {
         readonly string previousDirectory = Environment.CurrentDirectory;
+        readonly TextWriter previousConsole = Console.Out;
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "gait-tests-" + Guid.NewGuid().ToString("N"));
         public readonly StringWriter Output = new StringWriter();
         public Player Player;
@@ -24,6 +25,7 @@ namespace Tests
         {
             Directory.CreateDirectory(Folder);
             Environment.CurrentDirectory = Folder;
+            Console.SetOut(Output);
             Restart();
         }
 
@@ -55,6 +57,7 @@ namespace Tests
         {
             PlayerLoop.Reset();
             Environment.CurrentDirectory = previousDirectory;
+            Console.SetOut(previousConsole);
             Directory.Delete(Folder, true);
         }
     }
