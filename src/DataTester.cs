@@ -305,6 +305,8 @@ public class DataTester : MonoBehaviour
             }
 
 
+            // The open reader would keep the database locked for writers.
+            dbconn.Close();
             return returnedPatterns;
         }
         catch (System.Exception)

@@ -738,7 +738,8 @@ public class SResultados : MonoBehaviour
                     resultdata.Add(Resample(temp.ToArray(), 100));
                     
                 }
-
+                // The open reader would keep the database locked for writers.
+                dbconn.Close();
 
             }
             catch (Exception)
@@ -891,7 +892,10 @@ public class SResultados : MonoBehaviour
             IDataReader reader = dbcmd.ExecuteReader();
 
             reader.Read();
-            return reader.GetFloat(index + 4);
+            float value = reader.GetFloat(index + 4);
+            // The open reader would keep the database locked for writers.
+            dbconn.Close();
+            return value;
 
 
         }
