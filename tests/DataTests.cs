@@ -11,16 +11,6 @@ namespace Tests
     /// <summary>The program's own data classes, over the database that the first start creates.</summary>
     public class DataTests
     {
-        static object Scalar(string sql)
-        {
-            IDbConnection dbconn = dbconnection.openConection();
-            IDbCommand dbcmd = dbconn.CreateCommand();
-            dbcmd.CommandText = sql;
-            object value = dbcmd.ExecuteScalar();
-            dbconn.Close();
-            return value;
-        }
-
         static T WithConnection<T>(System.Func<IDbConnection, T> work)
         {
             IDbConnection dbconn = dbconnection.openConection();
@@ -42,17 +32,17 @@ namespace Tests
             {
                 foreach (string table in new[] { "Patient", "Result", "Session", "Settings", "valoracionMarchaPatron", "valoracionMarchaGraficasPatron", "valoracionMarchaKinematics" })
                     Assert.True(dbconnection.TableExists(table), table);
-                Assert.Equal(14L, Scalar("SELECT count(*) FROM valoracionMarchaPatron"));
-                Assert.Equal(1L, Scalar("SELECT count(*) FROM Settings"));
-                Assert.Equal("0;0", Scalar("SELECT tobilloDer FROM valoracionMarchaKinematics WHERE anios = 10 AND tipo = 1"));
-                Assert.Equal(2L, Scalar("SELECT count(*) FROM valoracionMarchaGraficasPatron WHERE edad = 10"));
+                Assert.Equal(14L, TestPlayer.Scalar("SELECT count(*) FROM valoracionMarchaPatron"));
+                Assert.Equal(1L, TestPlayer.Scalar("SELECT count(*) FROM Settings"));
+                Assert.Equal("0;0", TestPlayer.Scalar("SELECT tobilloDer FROM valoracionMarchaKinematics WHERE anios = 10 AND tipo = 1"));
+                Assert.Equal(2L, TestPlayer.Scalar("SELECT count(*) FROM valoracionMarchaGraficasPatron WHERE edad = 10"));
 
                 WithConnection(c => { new PatientDAO(c).addPatient(new Patient("Ana", "01/02/1990", 2, "none", 160, 55, "", true)); return 0; });
                 p.Restart();
 
                 Assert.Single(WithConnection(c => new PatientDAO(c).getAll()));
-                Assert.Equal(14L, Scalar("SELECT count(*) FROM valoracionMarchaPatron"));
-                Assert.Equal(1L, Scalar("SELECT count(*) FROM Settings"));
+                Assert.Equal(14L, TestPlayer.Scalar("SELECT count(*) FROM valoracionMarchaPatron"));
+                Assert.Equal(1L, TestPlayer.Scalar("SELECT count(*) FROM Settings"));
             }
         }
 

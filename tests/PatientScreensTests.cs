@@ -1,4 +1,6 @@
+using System;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -56,6 +58,25 @@ namespace Tests
 
                 p.Run("click bClose");
                 Assert.Null(GameObject.Find("SupportDialog"));
+            }
+        }
+
+        [Theory]
+        [InlineData("es_ES.UTF-8", "tNewPatient: \"Nuevo paciente\"")]
+        [InlineData("en_US.UTF-8", "tNewPatient: \"New patient\"")]
+        public void TheStartScreenSpeaksTheLanguageOfTheMachine(string locale, string label)
+        {
+            using (var p = new TestPlayer())
+            {
+                var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\"")
+                { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = p.Folder };
+                info.EnvironmentVariables["LANG"] = locale;
+                using (Process start = Process.Start(info))
+                {
+                    start.StandardInput.WriteLine("show");
+                    start.StandardInput.Close();
+                    Assert.Contains(label, start.StandardOutput.ReadToEnd());
+                }
             }
         }
 

@@ -14,33 +14,7 @@ namespace Tests
     /// <summary>A session started from the search screen, a recorded walk, and the review of each repetition.</summary>
     public class RecordingTests
     {
-        public static readonly string Walk = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "walk.csv");
-
-        /// <summary>Stores a patient, selects her and starts a session: the review screen follows.</summary>
-        public static void StartSession(TestPlayer p)
-        {
-            IDbConnection dbconn = dbconnection.openConection();
-            new PatientDAO(dbconn).addPatient(new Patient("Ana", "14/02/1990", 2, "knee", 165, 60, "", true));
-            dbconn.Close();
-            p.Run("click bPatients", "click ButtonSelectUser1", "click bSiguiente");
-        }
-
-        public static void Record(TestPlayer p)
-        {
-            p.Run("kinect " + Walk, "click bStartTest", "click bStart", "wait 4.5", "click bStop");
-        }
-
         static List<ResultsGait> Repetitions() { return Game_settings.game_Settings.gs_exercise_results[0].resultRepetitionList; }
-
-        static object Scalar(string sql)
-        {
-            IDbConnection dbconn = dbconnection.openConection();
-            IDbCommand dbcmd = dbconn.CreateCommand();
-            dbcmd.CommandText = sql;
-            object value = dbcmd.ExecuteScalar();
-            dbconn.Close();
-            return value;
-        }
 
         static string[] Values(string panel)
         {
@@ -52,10 +26,10 @@ namespace Tests
         {
             using (var p = new TestPlayer())
             {
-                StartSession(p);
+                p.StartSession();
                 Assert.Equal("S5ResultadosEntreEjercicios", SceneManager.GetActiveScene().name);
                 Game_settings gs = Game_settings.game_Settings;
-                Assert.Equal(1L, Scalar("SELECT count(*) FROM Session WHERE finished = 0 AND idSession = " + gs.session + " AND idPatient = " + gs.patientActive.idPatient));
+                Assert.Equal(1L, TestPlayer.Scalar("SELECT count(*) FROM Session WHERE finished = 0 AND idSession = " + gs.session + " AND idPatient = " + gs.patientActive.idPatient));
                 Assert.Equal(0, gs.gs_id_exercise);
                 Assert.Equal(new[] { true }, gs.ejerciciosActivados);
                 Assert.Null(GameObject.Find("LastRepetition"));
@@ -67,8 +41,8 @@ namespace Tests
         {
             using (var p = new TestPlayer())
             {
-                StartSession(p);
-                Record(p);
+                p.StartSession();
+                p.Record();
 
                 Assert.Equal("S5ResultadosEntreEjercicios", SceneManager.GetActiveScene().name);
                 ResultsGait walk = Repetitions().Single();
@@ -92,8 +66,8 @@ namespace Tests
         {
             using (var p = new TestPlayer())
             {
-                StartSession(p);
-                Record(p);
+                p.StartSession();
+                p.Record();
                 Assert.False(TestPlayer.Find<Button>("bContinue").interactable);
                 Assert.All(Values("VariablesPanel"), v => Assert.Equal("", v));
 
@@ -101,8 +75,8 @@ namespace Tests
 
                 Assert.True(TestPlayer.Find<Button>("bContinue").interactable);
                 Assert.Equal(Repetitions()[0].resultsList[0].ToString("0.00"), Values("VariablesPanel")[0]);
-                Assert.Equal(1L, Scalar("SELECT count(*) FROM Result"));
-                Assert.Equal(1L, Scalar("SELECT count(*) FROM Session WHERE finished = 1"));
+                Assert.Equal(1L, TestPlayer.Scalar("SELECT count(*) FROM Result"));
+                Assert.Equal(1L, TestPlayer.Scalar("SELECT count(*) FROM Session WHERE finished = 1"));
                 Assert.Single(SResultados.getListSession(Game_settings.game_Settings.patientActive.idPatient));
 
                 p.Run("click bContinue");
@@ -115,17 +89,17 @@ namespace Tests
         {
             using (var p = new TestPlayer())
             {
-                StartSession(p);
+                p.StartSession();
                 p.Run("key F5", "click bConfirm", "key F5");
                 Assert.Equal(2, Repetitions().Count);
                 Assert.Equal("Repetitions: 2", TestPlayer.Find<TMP_Text>("Reps").text);
 
                 p.Run("click bRemove");
                 Assert.Single(Repetitions());
-                Assert.Equal(1L, Scalar("SELECT count(*) FROM Result"));
+                Assert.Equal(1L, TestPlayer.Scalar("SELECT count(*) FROM Result"));
 
                 p.Run("click bSkip");
-                Assert.Equal(0L, Scalar("SELECT count(*) FROM Result"));
+                Assert.Equal(0L, TestPlayer.Scalar("SELECT count(*) FROM Result"));
                 Assert.Equal("S6Resultados", SceneManager.GetActiveScene().name);
             }
         }
@@ -135,7 +109,7 @@ namespace Tests
         {
             using (var p = new TestPlayer())
             {
-                StartSession(p);
+                p.StartSession();
                 for (int i = 0; i < 7; i++) p.Run("key F5");
                 Assert.True(GameObject.Find("LastRepetition") != null);
                 var screen = TestPlayer.Find<ControladorUpperLimb>("Controlador");

@@ -52,8 +52,8 @@ namespace Tests
         {
             using (var p = new TestPlayer())
             {
-                RecordingTests.StartSession(p);
-                RecordingTests.Record(p);
+                p.StartSession();
+                p.Record();
                 p.Run("click bConfirm", "click bContinue");
 
                 Assert.Equal("S6Resultados", SceneManager.GetActiveScene().name);

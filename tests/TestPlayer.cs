@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using Example;
@@ -39,6 +40,31 @@ namespace Tests
         {
             foreach (string command in commands) Player.Execute(command);
             return this;
+        }
+
+        /// <summary>Stores a patient, selects her and starts a session: the review screen follows.</summary>
+        public void StartSession()
+        {
+            IDbConnection dbconn = dbconnection.openConection();
+            new PatientDAO(dbconn).addPatient(new Patient("Ana", "14/02/1990", 2, "knee", 165, 60, "", true));
+            dbconn.Close();
+            Run("click bPatients", "click ButtonSelectUser1", "click bSiguiente");
+        }
+
+        /// <summary>Records example/walk.csv, a walk towards the camera.</summary>
+        public void Record()
+        {
+            Run("kinect " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "walk.csv"), "click bStartTest", "click bStart", "wait 4.5", "click bStop");
+        }
+
+        public static object Scalar(string sql)
+        {
+            IDbConnection dbconn = dbconnection.openConection();
+            IDbCommand dbcmd = dbconn.CreateCommand();
+            dbcmd.CommandText = sql;
+            object value = dbcmd.ExecuteScalar();
+            dbconn.Close();
+            return value;
         }
 
         public static T Find<T>(string name) where T : Component

@@ -27,22 +27,18 @@ namespace UnityEngine
         public static void Destroy(Object o)
         {
             if (!o) return;
-            GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-            if (o is Component c && !(o is Transform)) c.destroyed = true;
-            else go.MarkDestroyed();
-            PlayerLoop.pendingDestroy.Add(o);
+            ((GameObject)o).MarkDestroyed();
+            PlayerLoop.pendingDestroy.Add((GameObject)o);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            if (original is GameObject go) return go.Copy(null) as T;
-            return (original as Component).gameObject.Copy(null).GetComponent(original.GetType()) as T;
+            return (original as GameObject).Copy(null) as T;
         }
 
         public static void DontDestroyOnLoad(Object o)
         {
-            GameObject go = o as GameObject ?? (o as Component).gameObject;
-            go.transform.root.gameObject.kept = true;
+            ((GameObject)o).transform.root.gameObject.kept = true;
         }
     }
 
@@ -87,7 +83,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return GetComponents<T>().FirstOrDefault(); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
-        public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
 
         public T[] GetComponentsInChildren<T>()
         {
@@ -118,7 +113,7 @@ namespace UnityEngine
         {
             var map = new Dictionary<object, object>();
             GameObject copy = CopyTree(parent, map);
-            foreach (Component c in map.Values.OfType<Component>())
+            foreach (Component c in map.Values.OfType<Component>().Where(c => !(c is Transform)))
                 for (Type t = c.GetType(); t != typeof(Object); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
@@ -171,7 +166,7 @@ namespace UnityEngine
         public Vector3 localPosition;
         public Vector3 localScale = new Vector3(1, 1, 1);
 
-        public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
+        public Transform parent { get { return parentTransform; } }
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
@@ -283,7 +278,7 @@ namespace UnityEngine
         }
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
-        internal static readonly List<Object> pendingDestroy = new List<Object>();
+        internal static readonly List<GameObject> pendingDestroy = new List<GameObject>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
@@ -334,9 +329,7 @@ namespace UnityEngine
                 if (!c.done && c.steppedFrame != frameCount) c.Step();
             coroutines.RemoveAll(c => c.done);
 
-            foreach (Object o in pendingDestroy.ToList())
-                if (o is GameObject go) Remove(go);
-                else ((Component)o).gameObject.components.Remove((Component)o);
+            foreach (GameObject go in pendingDestroy) Remove(go);
             pendingDestroy.Clear();
 
             if (pendingScene != null)
