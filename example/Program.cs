@@ -173,8 +173,8 @@ namespace Example
             foreach (GameObject go in SceneObjects().Where(g => g.activeInHierarchy))
             {
                 if (go.GetComponent<TMP_InputField>() is TMP_InputField input) output.WriteLine("  " + go.name + " [input] \"" + input.text + "\"");
-                else if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown drop) output.WriteLine("  " + go.name + " [dropdown] " + drop.value + " \"" + (drop.value < drop.options.Count ? drop.options[drop.value].text : "") + "\" of " + drop.options.Count);
-                else if (go.GetComponent<Dropdown>() is Dropdown legacy) output.WriteLine("  " + go.name + " [dropdown] " + legacy.value + " \"" + (legacy.value < legacy.options.Count ? legacy.options[legacy.value].text : "") + "\" of " + legacy.options.Count);
+                else if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown drop) ShowDropdown(go.name, drop.value, drop.options.Select(o => o.text).ToList());
+                else if (go.GetComponent<Dropdown>() is Dropdown legacy) ShowDropdown(go.name, legacy.value, legacy.options.Select(o => o.text).ToList());
                 else if (go.GetComponent<Button>() is Button button) output.WriteLine("  " + go.name + " [button] " + (button.interactable ? "enabled" : "disabled"));
                 else if (go.GetComponent<Chart>() is Chart chart)
                 {
@@ -186,6 +186,11 @@ namespace Example
                 else if (go.GetComponent<TMP_Text>() is TMP_Text text && text.text != "" && go.transform.parent?.GetComponent<TMP_InputField>() == null)
                     output.WriteLine("  " + go.name + ": \"" + text.text.Replace("\n", "\\n") + "\"" + (text.enabled ? "" : " (off)"));
             }
+        }
+
+        void ShowDropdown(string name, int value, List<string> options)
+        {
+            output.WriteLine("  " + name + " [dropdown] " + value + " \"" + (value < options.Count ? options[value] : "") + "\" of " + options.Count);
         }
 
         void Fields(GameObject go)
