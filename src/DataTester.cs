@@ -99,6 +99,8 @@ public class DataTester : MonoBehaviour
         indexes[1] = indexR;
         indexes[2] = indexLDespegue;
         indexes[3] = indexRDespegue;
+
+        SetChart(indexes, fullData.ToArray(), chart[0]);
     }
     public List<int> indexL = new List<int>();
     public List<int> indexLDespegue = new List<int>();

@@ -204,23 +204,28 @@ namespace Tests
         }
 
         [Fact]
-        public void TheTesterBuildsSyntheticCyclesAndReadsTheReferenceCurves()
+        public void TheTesterDrawsTheReferenceCurvesAndTheMeanCyclesOfItsSyntheticData()
         {
             using (var p = new TestPlayer())
             {
                 p.Run("load DataTester");
                 DataTester tester = TestPlayer.Find<DataTester>("DataTester");
-                int steps = tester.fullData.Count / 4;
-                Assert.Equal(new[] { 0, 2 * steps }, tester.indexLDespegue);
-                Assert.Equal(new[] { steps - 1, 3 * steps - 1 }, tester.indexL);
-                Assert.Equal(new[] { steps, 3 * steps }, tester.indexRDespegue);
-                Assert.Equal(new[] { 2 * steps - 1, 4 * steps - 1 }, tester.indexR);
-                Assert.True(tester.fullData.Max() > 0);
+                List<Series> series = TestPlayer.Find<ChartData>("Chart").series;
+                Assert.Equal(4, series.Count);
+                Assert.All(series, s => Assert.Equal(100, s.data.Count));
+                // The reference curves are the placeholder "0;0" of age band 10.
+                Assert.All(series[0].data.Concat(series[3].data), d => Assert.Equal(0f, d.value));
 
-                List<float[]> reference = tester.getPatternValues(10, "caderaIzq");
-                Assert.Equal(2, reference.Count);
-                Assert.All(reference, curve => Assert.Equal(100, curve.Length));
-                Assert.Null(tester.getPatternValues(10, "nope"));
+                // The mean left cycle, then the mean right one: resampling keeps each cycle's first
+                // and last sample, and each cycle rises to its middle.
+                float[] data = tester.fullData.ToArray();
+                Assert.Equal(2, tester.indexL.Count);
+                Assert.Equal(2, tester.indexR.Count);
+                Assert.Equal(tester.indexLDespegue.Average(i => data[i]), series[1].data[0].value, 1e-9);
+                Assert.Equal(tester.indexL.Average(i => data[i - 1]), series[1].data[99].value, 1e-9);
+                Assert.Equal(tester.indexRDespegue.Average(i => data[i]), series[2].data[0].value, 1e-9);
+                Assert.Equal(tester.indexR.Average(i => data[i - 1]), series[2].data[99].value, 1e-9);
+                Assert.True(series[1].data[50].value > series[1].data[0].value && series[2].data[50].value > series[2].data[99].value);
             }
         }
     }
