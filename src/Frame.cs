@@ -43,8 +43,8 @@ public class Frame {
     }
 
 	/// <summary>
-	/// Semicolon-separated x,y,z groups, left leg then right leg. t is appended with no separator,
-	/// so it runs into the spineBase x value; the output has no chest, arm or CoM data.
+	/// Semicolon-separated x,y,z groups, left leg then right leg. The output has no chest, arm or
+	/// CoM data.
 	/// </summary>
 	public override string ToString()
 	{
@@ -56,7 +56,7 @@ public class Frame {
         res += kneeR.x + "," + kneeR.y + "," + kneeR.z + ";";
         res += ankleR.x + "," + ankleR.y + "," + ankleR.z + ";";
         res += footR.x + "," + footR.y + "," + footR.z + ";";
-        res += t;
+        res += t + ";";
         res += spineBase.x + "," + spineBase.y + "," + spineBase.z + ";";
         res += spineMid.x + "," + spineMid.y + "," + spineMid.z + ";";
 		return res;

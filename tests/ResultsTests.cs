@@ -158,15 +158,25 @@ namespace Tests
         }
 
         [Fact]
-        public void TheRawDataCsvHasTheHeaderAndEachRepetitionsCameraData()
+        public void TheRawDataCsvOfARecordedWalkHasACellUnderEachHeaderEntry()
         {
             using (var p = new TestPlayer())
             {
-                OpenResults(p, "15/06/1990", new[] { 1f }, new[] { 2f });
-                p.Run("click bRaw");
+                p.StartSession();
+                p.Record();
+                p.Run("click bConfirm", "click bContinue", "click bRaw");
 
                 string[] lines = File.ReadAllLines(Only("C:/SELDELOR/Gait/Reports_RawData"));
-                Assert.Equal(new[] { MultilanguageManager.multilanguageManager.GetTexts("CSVRAW"), "raw", "raw" }, lines.Select(l => l.TrimStart('\uFEFF')));
+                string[] header = lines[0].TrimStart('\uFEFF').Split(';');
+                Assert.Equal(MultilanguageManager.multilanguageManager.GetTexts("CSVRAW"), string.Join(";", header));
+                Assert.Equal(new[] { "Time", "SpineBase (x,y,z)" }, header.Skip(8).Take(2));
+                // Each frame's cells end with ';'.
+                string[][] rows = lines.Skip(1).Select(l => l.TrimEnd(';').Split(';')).ToArray();
+                Assert.True(rows.Length > 100);
+                Assert.All(rows, r => Assert.Equal(header.Length, r.Length));
+                float[] times = rows.Select(r => float.Parse(r[8])).ToArray();
+                Assert.All(times.Zip(times.Skip(1), (t, next) => next - t), step => Assert.True(step > 0));
+                Assert.All(rows, r => Assert.Equal(0.9f, float.Parse(r[9].Split(',')[1])));   // the pelvis height of the walk
             }
         }
 
