@@ -120,7 +120,7 @@ public class ControladorUpperLimb : MonoBehaviour
         {
             tt.text = texts[j];
             if (tt.name == "Reps")
-                tt.text += string.Format(": {0}", Game_settings.game_Settings.gs_exercise_results[0].resultRepetitionList.Count);
+                tt.text += string.Format(": {0}", Game_settings.game_Settings.gs_exercise_results[Game_settings.game_Settings.gs_id_exercise].resultRepetitionList.Count);
             j++;
         }
     }
@@ -129,7 +129,7 @@ public class ControladorUpperLimb : MonoBehaviour
     public void SetPanel(bool lastRep)
     {
         Panels(lastRep);
-        FillPanel(lastRep, Game_settings.game_Settings.gs_id_exercise, HeaderRepPanel.transform.parent.gameObject.activeSelf);
+        FillPanel(lastRep, Game_settings.game_Settings.gs_id_exercise, HeaderRepPanel.transform.parent.parent.gameObject.activeSelf);
     }
 
     /// <summary>
