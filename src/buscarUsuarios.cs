@@ -196,7 +196,7 @@ public class buscarUsuarios : MonoBehaviour  {
         // Treats an empty query, or a single space, as "show everyone".
         if (name.Equals(" ") || name.Equals(""))
         {
-
+            buttonList.Clear();
             for (int i = 0; i < usuarioElement.transform.childCount; i++)
             {
                 GameObject.Destroy(usuarioElement.transform.GetChild(i).gameObject);
@@ -217,6 +217,7 @@ public class buscarUsuarios : MonoBehaviour  {
         // An empty search result leaves the current buttons untouched.
         if(lista.Count > 0)
         {
+            buttonList.Clear();
             for (int i = 0; i < usuarioElement.transform.childCount; i++)
             {
                 GameObject.Destroy(usuarioElement.transform.GetChild(i).gameObject);
@@ -236,8 +237,6 @@ public class buscarUsuarios : MonoBehaviour  {
 
                 Button button = instance.GetComponent<Button>();
 
-                // Buttons are appended and never removed from buttonList, so allGrey also visits
-                // buttons whose objects were destroyed by an earlier search.
                 buttonList.Add(button);
                 button.onClick.AddListener(selectedUser);
 

@@ -43,7 +43,13 @@ namespace UnityEngine.UI
     public class Selectable : Behaviour
     {
         public bool interactable = true;
-        public ColorBlock colors = new ColorBlock { normalColor = new Color(1, 1, 1) };
+        ColorBlock m_Colors = new ColorBlock { normalColor = new Color(1, 1, 1) };
+        // As in Unity, setting the colours of a destroyed one throws.
+        public ColorBlock colors
+        {
+            get { return m_Colors; }
+            set { if (destroyed) throw new System.InvalidOperationException("The object of type " + GetType().Name + " has been destroyed"); m_Colors = value; }
+        }
     }
 
     public class Button : Selectable
