@@ -102,7 +102,7 @@ public class pdfBuilder : MonoBehaviour
         int width = 60;
         pdfTable myTable = new pdfTable();
         myTable.tableHeader.addColumn(new pdfTableColumn(languages, predefinedAlignment.Center, page.width / 2 - width));
-        myTable.tableHeaderStyle = new pdfTableRowStyle(predefinedFont.TimesRomanBold, 46, new sharpPDF.pdfColor(predefinedColor.White), GARTARO_White);
+        myTable.tableHeaderStyle = new pdfTableRowStyle(predefinedFont.TimesRomanBold, 46, new sharpPDF.pdfColor("000000"), GARTARO_White);
         myTable.borderSize = 0;
         myTable.borderColor = GARTARO_White;
         myTable.cellpadding = 15;
