@@ -329,17 +329,16 @@ public class SResultados : MonoBehaviour
                 // The child named "Title" is a static label and does not use up a value.
                 if (t.name != "Title")
                 {
+                    // A skipped index is stepped over once, so two skipped indices in a row
+                    // would not both be passed.
+                    if (containsInt(index))
+                    {
+                        index++;
+                    }
                     // Zero or negative values are shown as "-" and still advance the index,
                     // keeping later values aligned.
                     if (list[index] > 0) //fill Text and add color feedback
                     {
-                        // A skipped index is stepped over only when the current value is positive,
-                        // and it is stepped over once, so two skipped indices in a row would not
-                        // both be passed.
-                        if (containsInt(index))
-                        {
-                            index++;
-                        }
                         if (type == 0)
                         {
                             t.text = list[index].ToString("0.00");
@@ -504,9 +503,7 @@ public class SResultados : MonoBehaviour
 
         chart.chartOptions.plotOptions.lineChartOption.enableShade = true;
         chart.UpdateChart();
-        // Color takes components in the 0 to 1 range, so these values are clamped and the shade
-        // comes out white.
-        chart.transform.GetComponentsInChildren<LineChartShade>()[0].color = new Color(190, 255, 200);
+        chart.transform.GetComponentsInChildren<LineChartShade>()[0].color = new Color(190 / 255f, 255 / 255f, 200 / 255f);
         
     }
 
@@ -738,7 +735,8 @@ public class SResultados : MonoBehaviour
                     resultdata.Add(Resample(temp.ToArray(), 100));
                     
                 }
-                // The open reader would keep the database locked for writers.
+                reader.Close();
+                dbcmd.Dispose();
                 dbconn.Close();
 
             }
@@ -893,7 +891,8 @@ public class SResultados : MonoBehaviour
 
             reader.Read();
             float value = reader.GetFloat(index + 4);
-            // The open reader would keep the database locked for writers.
+            reader.Close();
+            dbcmd.Dispose();
             dbconn.Close();
             return value;
 
@@ -1253,14 +1252,15 @@ public class SResultados : MonoBehaviour
 
     Texture2D Resize(Texture2D texture2D, int targetX, int targetY)
     {
-        // Scales the texture on the GPU and reads it back; this leaves the new render texture
-        // active.
+        // Scales the texture on the GPU and reads it back.
         RenderTexture rt = new RenderTexture(targetX, targetY, 24);
         RenderTexture.active = rt;
         Graphics.Blit(texture2D, rt);
         Texture2D result = new Texture2D(targetX, targetY);
         result.ReadPixels(new Rect(0, 0, targetX, targetY), 0, 0);
         result.Apply();
+        RenderTexture.active = null;
+        rt.Release();
         return result;
     }
 
