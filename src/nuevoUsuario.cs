@@ -74,8 +74,8 @@ public class nuevoUsuario : MonoBehaviour
         {
             ddDia.options.Add(new TMP_Dropdown.OptionData(i.ToString()));
         }
-        // Years are listed newest first, so option index 0 is the current year and anyoSel == 0
-        // means that year, not an empty choice.
+        // Years are listed newest first after the placeholder, so option index 1 is the current
+        // year and anyoSel == 0 is an empty choice.
         for (int i = DateTime.Now.Year; i >= 1900; i--)
         {
             ddAnyo.options.Add(new TMP_Dropdown.OptionData(i.ToString()));
