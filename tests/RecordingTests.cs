@@ -81,6 +81,9 @@ namespace Tests
 
                 p.Run("click bContinue");
                 Assert.Equal("S6Resultados", SceneManager.GetActiveScene().name);
+                // Shown again with no new repetition, the average counts the confirmed one.
+                p.Run("load S5ResultadosEntreEjercicios");
+                Assert.Equal(Repetitions()[0].resultsList[0].ToString("0.00"), Values("VariablesPanel")[0]);
             }
         }
 

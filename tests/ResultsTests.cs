@@ -4,6 +4,8 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using ChartUtil;
 using TMPro;
 using UnityEngine;
@@ -73,6 +75,7 @@ namespace Tests
                 Assert.All(charts[1].chartData.series, s => Assert.Equal(100, s.data.Count));
                 Assert.NotEqual(0f, charts[1].chartData.series[0].data[50].value);
                 Assert.NotNull(charts[1].GetComponentInChildren<LineChartShade>());
+                Assert.Equal(0, TestPlayer.OpenAfter(() => TestPlayer.Find<SResultados>("Resultados").getPatternValues(10, "cadera")));
             }
         }
 
@@ -119,12 +122,14 @@ namespace Tests
             {
                 // Band 20: speed 1.150 ± 0.142, left stride 1.323 ± 0.118, right stride 1.279 ± 0.105.
                 string birthdate = DateTime.Today.AddYears(-25).ToString("dd/MM/yyyy");
-                OpenResults(p, birthdate, new[] { 1.15f, 1f, 1.5f, 3f }.Concat(new float[24]).ToArray());
+                // Index 1 is one that the panel steps over, whatever its value.
+                OpenResults(p, birthdate, new[] { 1.15f, 0f, 1.5f, 3f }.Concat(new float[24]).ToArray());
                 string[] values = Values("ValuesPanel");
                 Assert.Equal("1.15\n<color=#308446ff>NA (PR 50.1) </color>", values[0]);
                 Assert.Equal("1.50\n<color=#f59622ff>A (PR 6.6)  </color>", values[1]);
                 Assert.Equal("3.00\n<color=#e61919>VA (PR 0.0) </color>", values[2]);
                 Assert.Equal("-", values[3]);
+                Assert.Equal(0, TestPlayer.OpenAfter(() => TestPlayer.Find<SResultados>("Resultados").getOneValueByRange(25, 0, 0)));
             }
         }
 
@@ -197,6 +202,10 @@ namespace Tests
                 Assert.Contains("Pages:           6", Run("pdfinfo", pdf));
                 Assert.Contains("Title:           Gait assessment", Run("pdfinfo", pdf));
                 Assert.Contains("Gait assessment report", Run("pdftotext", "\"" + pdf + "\" -"));
+                // The title's text is not drawn in the colour of its cell.
+                Match title = Regex.Match(File.ReadAllText(pdf, Encoding.GetEncoding("ISO-8859-1")), @"(\S+ \S+ \S+) rg\n[^\n]* re f\nBT [^\n]* Tf (\S+ \S+ \S+) rg\n[^\n]*\(Gait assessment report\)");
+                Assert.True(title.Success);
+                Assert.NotEqual(title.Groups[1].Value, title.Groups[2].Value);
             }
         }
 

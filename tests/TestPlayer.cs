@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -66,6 +68,26 @@ namespace Tests
             dbconn.Close();
             return value;
         }
+
+        /// <summary>How many handles on the database file the action leaves open; what earlier
+        /// code left for the collector is collected first.</summary>
+        public static int OpenAfter(Action action)
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            action();
+            return Directory.GetFileSystemEntries("/proc/self/fd").Count(fd => ReadLink(fd).EndsWith("/gait.db"));
+        }
+
+        static string ReadLink(string path)
+        {
+            var buffer = new byte[4096];
+            int length = readlink(path, buffer, buffer.Length);
+            return length > 0 ? Encoding.UTF8.GetString(buffer, 0, length) : "";
+        }
+
+        [DllImport("libc")]
+        static extern int readlink(string path, byte[] buffer, int size);
 
         public static T Find<T>(string name) where T : Component
         {
