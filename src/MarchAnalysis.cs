@@ -513,19 +513,20 @@ public class MarchAnalysis
     /// Seven-point centred moving average of the left ankle, right ankle and spine base only. The
     /// first and last three frames keep their raw values, and a list of fewer than seven frames
     /// passes through unchanged. Frame is a reference type, so the copied list holds the same
-    /// objects as frameList. Each write therefore also changes frameList, and the window for frame
-    /// i reads frames i-3 to i-1 already smoothed in this same pass. Example with ankle z values
-    /// 7,7,7,14,7,7,7,7: frame 3 becomes 56/7 = 8, and frame 4 then averages a window that already
-    /// contains that 8.
+    /// objects as frameList and each write also changes frameList; the windows therefore read the
+    /// raw positions kept aside before the pass.
     /// </summary>
     private List<Frame> MovMeanFilter(List<Frame> frameList)
     {
         List<Frame> orderedFrameList = new List<Frame>(frameList);
+        Vector3[] ankleL = frameList.Select(f => f.ankleL).ToArray();
+        Vector3[] ankleR = frameList.Select(f => f.ankleR).ToArray();
+        Vector3[] spineBase = frameList.Select(f => f.spineBase).ToArray();
         for (int i = 3; i < frameList.Count - 3; i++)
         {
-            orderedFrameList[i].ankleL = (frameList[i - 3].ankleL + frameList[i - 2].ankleL + frameList[i - 1].ankleL + frameList[i].ankleL + frameList[i + 1].ankleL + frameList[i + 2].ankleL + frameList[i + 3].ankleL) / 7;
-            orderedFrameList[i].ankleR = (frameList[i - 3].ankleR + frameList[i - 2].ankleR + frameList[i - 1].ankleR + frameList[i].ankleR + frameList[i + 1].ankleR + frameList[i + 2].ankleR + frameList[i + 3].ankleR) / 7;
-            orderedFrameList[i].spineBase = (frameList[i - 3].spineBase + frameList[i - 2].spineBase + frameList[i - 1].spineBase + frameList[i].spineBase + frameList[i + 1].spineBase + frameList[i + 2].spineBase + frameList[i + 3].spineBase) / 7;
+            orderedFrameList[i].ankleL = (ankleL[i - 3] + ankleL[i - 2] + ankleL[i - 1] + ankleL[i] + ankleL[i + 1] + ankleL[i + 2] + ankleL[i + 3]) / 7;
+            orderedFrameList[i].ankleR = (ankleR[i - 3] + ankleR[i - 2] + ankleR[i - 1] + ankleR[i] + ankleR[i + 1] + ankleR[i + 2] + ankleR[i + 3]) / 7;
+            orderedFrameList[i].spineBase = (spineBase[i - 3] + spineBase[i - 2] + spineBase[i - 1] + spineBase[i] + spineBase[i + 1] + spineBase[i + 2] + spineBase[i + 3]) / 7;
         }
         return orderedFrameList;
     }
@@ -569,6 +570,7 @@ public class MarchAnalysis
         float tOscIzqPor = 0, tOscDerPor = 0;
         float tApoyoBipodal = 0, tApoyoBipodalPor = 0;
         float tApoyoBipodal1 = 0, tApoyoBipodal2 = 0;
+        float tOscIzqSuma = 0, tOscDerSuma = 0, tApoyoBipodal1Suma = 0, tApoyoBipodal2Suma = 0;
         float tApoyoMonopodalIzq = 0, tApoyoMonopodalDer = 0;
         float tApoyoMonopodalIzqPor = 0, tApoyoMonopodalDerPor = 0;
         float auxSuma = 0;
@@ -671,7 +673,7 @@ public class MarchAnalysis
                                     if (ix > paso1)
                                     {
                                         paso2 = ix;
-                                        tOscDer += rep.Frames[paso2].t - rep.Frames[paso1].t;
+                                        tOscDerSuma += rep.Frames[paso2].t - rep.Frames[paso1].t;
                                         contOscDer++;
                                         int auxLeft = 0;
                                         foreach (int ixLeft in calcaneL)
@@ -688,7 +690,7 @@ public class MarchAnalysis
                                         {
                                             // First double-support half: from the last left
                                             // contact before paso1 up to paso1.
-                                            tApoyoBipodal1 += rep.Frames[paso1].t - rep.Frames[auxLeft].t;
+                                            tApoyoBipodal1Suma += rep.Frames[paso1].t - rep.Frames[auxLeft].t;
                                             contBipodal1++;
                                         }
 
@@ -699,7 +701,7 @@ public class MarchAnalysis
                                         {
                                             if (ixspread > paso2)
                                             {
-                                                tApoyoBipodal2 += rep.Frames[ixspread].t - rep.Frames[paso2].t;
+                                                tApoyoBipodal2Suma += rep.Frames[ixspread].t - rep.Frames[paso2].t;
                                                 contBipodal2++;
                                                 break;
                                             }
@@ -717,7 +719,7 @@ public class MarchAnalysis
                                     if (ix > paso1)
                                     {
                                         paso2 = ix;
-                                        tOscIzq += rep.Frames[paso2].t - rep.Frames[paso1].t;
+                                        tOscIzqSuma += rep.Frames[paso2].t - rep.Frames[paso1].t;
                                         contOscIzq++;
                                         break;
                                     }
@@ -728,10 +730,10 @@ public class MarchAnalysis
                             // added. With no samples this becomes 0/0 in float arithmetic, which
                             // gives NaN rather than throwing. That NaN then flows into the
                             // percentages and into the result table.
-                            tOscDer /= contOscDer - 1;
-                            tOscIzq /= contOscIzq - 1;
-                            tApoyoBipodal1 /= contBipodal1 - 1;
-                            tApoyoBipodal2 /= contBipodal2 - 1;
+                            tOscDer = tOscDerSuma / (contOscDer - 1);
+                            tOscIzq = tOscIzqSuma / (contOscIzq - 1);
+                            tApoyoBipodal1 = tApoyoBipodal1Suma / (contBipodal1 - 1);
+                            tApoyoBipodal2 = tApoyoBipodal2Suma / (contBipodal2 - 1);
                             // Single support on one side is taken as the swing time of the other
                             // side: the left foot stands alone while the right one swings.
                             tApoyoMonopodalIzq = tOscDer;
@@ -819,7 +821,7 @@ public class MarchAnalysis
                                     if (ix > paso1)
                                     {
                                         paso2 = ix;
-                                        tOscIzq += rep.Frames[paso2].t - rep.Frames[paso1].t;
+                                        tOscIzqSuma += rep.Frames[paso2].t - rep.Frames[paso1].t;
                                         contOscIzq++;
                                         int auxRigth = 0;
                                         foreach (int ixRight in calcaneR)
@@ -831,7 +833,7 @@ public class MarchAnalysis
                                         }
                                         if (auxRigth != 0)
                                         {
-                                            tApoyoBipodal1 += rep.Frames[paso1].t - rep.Frames[auxRigth].t;
+                                            tApoyoBipodal1Suma += rep.Frames[paso1].t - rep.Frames[auxRigth].t;
                                             contBipodal1++;
                                         }
 
@@ -839,7 +841,7 @@ public class MarchAnalysis
                                         {
                                             if (ixspread > paso2)
                                             {
-                                                tApoyoBipodal2 += rep.Frames[ixspread].t - rep.Frames[paso2].t;
+                                                tApoyoBipodal2Suma += rep.Frames[ixspread].t - rep.Frames[paso2].t;
                                                 contBipodal2++;
                                                 break;
                                             }
@@ -858,17 +860,17 @@ public class MarchAnalysis
                                     if (ix > paso1)
                                     {
                                         paso2 = ix;
-                                        tOscDer += rep.Frames[paso2].t - rep.Frames[paso1].t;
+                                        tOscDerSuma += rep.Frames[paso2].t - rep.Frames[paso1].t;
                                         contOscDer++;
                                         break;
                                     }
                                 }
                             }
 
-                            tOscDer /= contOscDer - 1;
-                            tOscIzq /= contOscIzq - 1;
-                            tApoyoBipodal1 /= contBipodal1 - 1;
-                            tApoyoBipodal2 /= contBipodal2 - 1;
+                            tOscDer = tOscDerSuma / (contOscDer - 1);
+                            tOscIzq = tOscIzqSuma / (contOscIzq - 1);
+                            tApoyoBipodal1 = tApoyoBipodal1Suma / (contBipodal1 - 1);
+                            tApoyoBipodal2 = tApoyoBipodal2Suma / (contBipodal2 - 1);
                             tApoyoMonopodalIzq = tOscDer;
                             tApoyoMonopodalDer = tOscIzq;
                             tApoyoBipodal = tApoyoBipodal1 + tApoyoBipodal2;
@@ -895,7 +897,7 @@ public class MarchAnalysis
                         // Fallback used when spread gives no usable swing start. It scans every
                         // frame from the first to the last left contact for the largest swing
                         // angle, and resets the stance angle to 0.
-                        if (spread.Count == 0 || (calcaneL.Count <= i && spread.Count <= (i - 1)) || spread[0] > calcaneR[(calcaneR.Count - 1)])
+                        if (spread.Count == 0 || (calcaneL.Count <= i && spread.Count <= (i - 1)) || spread[0] > calcaneL[(calcaneL.Count - 1)])
                         {
                             for (int k = calcaneL[0]; k < calcaneL[(calcaneL.Count - 1)]; k++)
                             {
@@ -1422,9 +1424,9 @@ public class MarchAnalysis
                 caderaFrontalIzq.Add(rep.Frames[i].hipL.x);
                 rodillaFrontalIzq.Add(rep.Frames[i].kneeL.x);
                 tobilloFrontalIzq.Add(rep.Frames[i].ankleL.x);
-                caderaTransversalIzq.Add(rep.Frames[i].hipR.z);
-                rodillaTransversalIzq.Add(rep.Frames[i].kneeR.z);
-                tobilloTransversalIzq.Add(rep.Frames[i].ankleR.z);
+                caderaTransversalIzq.Add(rep.Frames[i].hipL.z);
+                rodillaTransversalIzq.Add(rep.Frames[i].kneeL.z);
+                tobilloTransversalIzq.Add(rep.Frames[i].ankleL.z);
 
                 punto1 = rep.Frames[i].getChest();
                 vertice = rep.Frames[i].getSpineBase();
@@ -2060,7 +2062,7 @@ public class MarchAnalysis
             results.Add(rodillaRotIzq);
             results.Add(rodillaRotDer);
             results.Add(cifosisIzq);
-            results.Add(cifosisIzq);
+            results.Add(cifosisDer);
         }
         catch (Exception)
         {
@@ -2123,7 +2125,7 @@ public class MarchAnalysis
             results.Add(rodillaRotIzq);
             results.Add(rodillaRotDer);
             results.Add(cifosisIzq);
-            results.Add(cifosisIzq);
+            results.Add(cifosisDer);
         }
 
         return results;
