@@ -150,6 +150,8 @@ public class MarchController : MonoBehaviour {
     // stop the data acquisition and get results
     public bool StopRecordingValues(out string resultInfo, out List<float> parameEspacioTemporales, out List<ParamCinem> paramCinem) {
 
+        currentState = ExerciseState.Stanby;
+
         // process the disctrict values
         marchAnalizer = new MarchAnalysis();
         // The analysis sees every collected frame, including the time-only frames added when no
@@ -242,7 +244,7 @@ public class MarchController : MonoBehaviour {
                 pelvis = ((0.894f * ((wristL + wristR) / 2)) + (0.106f * ((hipL + hipR) / 2))) * 0.1117f;
                 totalArm = ((0.571f * shoulderL) + (0.429f * spineShoulder) + (0.571f * shoulderR) + (0.429f * spineMid)) * 0.0494f;
                 thigh = ((0.405f * kneeL) + (0.595f * hipL) + (0.405f * kneeR) + (0.595f * hipR)) * 0.1416f;
-                shank = ((0.405f * kneeR) + (0.595f * kneeL) + (0.446f * ankleR) + (0.554f * kneeR)) * 0.0433f;
+                shank = ((0.405f * ankleL) + (0.595f * kneeL) + (0.446f * ankleR) + (0.554f * kneeR)) * 0.0433f;
                 foot = ((0.442f * footL) + (0.558f * ankleL) + (0.442f * footR) + (0.558f * ankleR)) * 0.0137f;
                 CoM = upperTrunk + lowerTrunk + pelvis + totalArm + thigh + shank + foot;
                 frameAct = new Frame(spineBase, spineMid, CoM, hipL, kneeL, ankleL, footL,
@@ -292,7 +294,8 @@ public class MarchController : MonoBehaviour {
     private void UpdateMarchValues(Text textValue, Text textDev, List<float> values)
     {
         // An empty list or a zero mean prints 0.00 for both fields. Otherwise this is the sample
-        // deviation with an n−1 divisor; for example, 2 and 4 give 3.00 and 1.41.
+        // deviation with an n−1 divisor, 0 for a single value; for example, 2 and 4 give 3.00 and
+        // 1.41.
         float _avg = values.Count > 0 ? values.Average() : 0.0f;
 
         if (_avg == 0)
@@ -303,7 +306,7 @@ public class MarchController : MonoBehaviour {
             return;
         }
 
-        float devSTD = (float)Math.Sqrt(values.Sum(d => Math.Pow(d - _avg, 2)) / (values.Count() - 1));
+        float devSTD = values.Count > 1 ? (float)Math.Sqrt(values.Sum(d => Math.Pow(d - _avg, 2)) / (values.Count() - 1)) : 0.0f;
 
         textValue.text = _avg.ToString("0.00");
         textDev.text = devSTD.ToString("0.00");
@@ -322,12 +325,12 @@ public class MarchController : MonoBehaviour {
 
 
     /// <summary>
-    /// Same rule as UpdateMarchValues: 0 for an empty list or a zero mean, otherwise the sample
-    /// deviation with an n−1 divisor.
+    /// Same rule as UpdateMarchValues: 0 for an empty list, a zero mean or a single value,
+    /// otherwise the sample deviation with an n−1 divisor.
     /// </summary>
     private float StandardDeviation(List<float> values) {
         float _avg = values.Count > 0 ? values.Average() : 0.0f;
-        if (_avg == 0)
+        if (_avg == 0 || values.Count == 1)
         {
             return 0.0f;
         }
