@@ -178,7 +178,8 @@ public class Repeticion
 
             // Rewrites one file per foot: ankle z, other ankle z, ankle y, foot z, pelvis z and
             // times, one line each.
-            string doc = @"c:\SELDELOR\" + foot + "_datos.txt";
+            string doc = "C:/SELDELOR/" + foot + "_datos.txt";
+            Directory.CreateDirectory("C:/SELDELOR");
 
             if (File.Exists(doc))
             {
