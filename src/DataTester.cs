@@ -269,10 +269,10 @@ public class DataTester : MonoBehaviour
 
     public List<float[]> getPatternValues(int age, string name)
     {
-        int patternAge = 10;
-        // Rounds the age down to its decade between 10 and 90: 37 gives 30, under 20 gives 10, 90
-        // or more keeps the default 10.
-        for (int i = 20; i < 100; i = i + 10)
+        int patternAge = 70;
+        // Rounds the age down to its decade between 10 and the last band, 70: 37 gives 30, under
+        // 20 gives 10, 70 or more gives 70.
+        for (int i = 20; i <= 70; i = i + 10)
         {
             if (age < i)
             {
@@ -307,7 +307,8 @@ public class DataTester : MonoBehaviour
             }
 
 
-            // The open reader would keep the database locked for writers.
+            reader.Close();
+            dbcmd1.Dispose();
             dbconn.Close();
             return returnedPatterns;
         }

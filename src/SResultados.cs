@@ -683,9 +683,9 @@ public class SResultados : MonoBehaviour
     public List<float[]> getPatternValues(int age, string name)
     {
         // Reduces age to a band that starts every ten years: below 20 gives 10, 20 to 29 gives 20,
-        // up to 80 to 89. An age of 90 or more stays at 10.
-        int bdRange = 10;
-        for (int i = 20; i < 100; i += 10)
+        // up to the last band, 70 or more, which gives 70.
+        int bdRange = 70;
+        for (int i = 20; i <= 70; i += 10)
         {
             if (age < i)
             {
@@ -862,9 +862,9 @@ public class SResultados : MonoBehaviour
         // gait values, so value index i is read from column i + 4.
         string sqlQuery = "SELECT * FROM valoracionMarchaPatron WHERE edad = $age AND tipo = $de";
         dbcmd.CommandText = sqlQuery;
-        int bdRange = 10;
+        int bdRange = 70;
         // Same ten-year age banding as getPatternValues.
-        for (int i = 20; i < 100; i += 10)
+        for (int i = 20; i <= 70; i += 10)
         {
             if (age < i)
             {
