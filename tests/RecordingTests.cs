@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ChartUtil;
@@ -42,9 +43,10 @@ namespace Tests
             using (var p = new TestPlayer())
             {
                 p.StartSession();
-                p.Record();
+                MarchController march = p.Record();
 
                 Assert.Equal("S5ResultadosEntreEjercicios", SceneManager.GetActiveScene().name);
+                Assert.NotEqual(MarchController.ExerciseState.Running, march.currentState);
                 ResultsGait walk = Repetitions().Single();
                 Assert.Equal(28, walk.resultsList.Count);
                 Assert.InRange(walk.resultsList[0], 0.9f, 1.1f);     // speed, m/s
@@ -55,9 +57,38 @@ namespace Tests
                 float[] hip = walk.resultsParamCinem.First(c => c.name == "caderaSagitalCinematicIzq").values;
                 Assert.Contains(666f, hip);
                 Assert.True(hip.Count(v => v != 666f) > 60);
+                float[] Curve(string name) { return walk.resultsParamCinem.First(c => c.name == name).values.Where(v => v != 666f).ToArray(); }
+                Assert.All(Curve("rodillaTransversalCinematicIzq"), z => Assert.Contains(z, march.frameList.Select(f => f.kneeL.z)));
+                Assert.NotEqual(Curve("cifosisIzq"), Curve("cifosisDer"));
+                // The walk is symmetric about x = 0, and so is its centre of mass.
+                Assert.All(march.frameList, f => Assert.Equal(0f, f.CoM.x, 4));
                 Assert.InRange(walk.cameraData.Split('\n').Length, 120, 140);
                 Assert.Equal(walk.resultsList[0].ToString("0.00"), Values("VariablesPanelRep")[0]);
                 Assert.Contains("Speed (m/s): " + walk.resultsList[0].ToString("F2") + "\nStride length (m): ", p.Output.ToString().Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void AWalkTwoStridesLongerHasTheSameSwingAndDoubleSupportTimes()
+        {
+            using (var p = new TestPlayer())
+            {
+                // The walk repeats every 36 rows (1.2 s), 1.2 m closer to the camera.
+                string[] rows = File.ReadAllLines(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "walk.csv"));
+                string[] header = rows[0].Split(',');
+                List<string> longer = rows.ToList();
+                for (int k = 0; k < 72; k++)
+                    longer.Add(string.Join(",", longer[longer.Count - 36].Split(',').Select((cell, i) =>
+                        (double.Parse(cell, CultureInfo.InvariantCulture) + (i == 0 ? 1.2 : header[i].EndsWith(".z") ? -1.2 : 0)).ToString(CultureInfo.InvariantCulture))));
+                File.WriteAllLines("longer.csv", longer);
+
+                p.StartSession();
+                p.Record();
+                p.Record(Path.GetFullPath("longer.csv"), 6.4);
+
+                List<float> walk = Repetitions()[0].resultsList, longerWalk = Repetitions()[1].resultsList;
+                foreach (int i in new[] { 17, 19, 20 })   // double support, left and right swing (s)
+                    Assert.InRange(longerWalk[i], walk[i] - 0.04f, walk[i] + 0.04f);
             }
         }
 

@@ -130,6 +130,13 @@ namespace Tests
                 Assert.Equal("3.00\n<color=#e61919>VA (PR 0.0) </color>", values[2]);
                 Assert.Equal("-", values[3]);
                 Assert.Equal(0, TestPlayer.OpenAfter(() => TestPlayer.Find<SResultados>("Resultados").getOneValueByRange(25, 0, 0)));
+
+                // From 70 on, the last band (">70": speed 0.938 ± 0.186) holds.
+                foreach (int age in new[] { 85, 92 })
+                {
+                    OpenResults(p, DateTime.Today.AddYears(-age).ToString("dd/MM/yyyy"), new[] { 0.94f });
+                    Assert.Equal("0.94\n<color=#308446ff>NA (PR 49.5) </color>", Values("ValuesPanel")[0]);
+                }
             }
         }
 

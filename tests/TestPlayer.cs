@@ -53,10 +53,14 @@ namespace Tests
             Run("click bPatients", "click ButtonSelectUser1", "click bSiguiente");
         }
 
-        /// <summary>Records example/walk.csv, a walk towards the camera.</summary>
-        public void Record()
+        /// <summary>Records example/walk.csv, a walk towards the camera, or another recording of
+        /// that many seconds; returns the exercise screen's controller.</summary>
+        public MarchController Record(string file = null, double seconds = 4)
         {
-            Run("kinect " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "walk.csv"), "click bStartTest", "click bStart", "wait 4.5", "click bStop");
+            Run("kinect " + (file ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "walk.csv")), "click bStartTest");
+            MarchController march = Find<MarchController>("MarchController");
+            Run("click bStart", "wait " + (seconds + 0.5).ToString(System.Globalization.CultureInfo.InvariantCulture), "click bStop");
+            return march;
         }
 
         public static object Scalar(string sql)
