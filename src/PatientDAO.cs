@@ -199,13 +199,18 @@ public class PatientDAO {
 
         if (!reader.Read())
         {
+            reader.Close();
+            dbcmd.Dispose();
             return null;
         }
         // Columns are read by position (1 name, 2 birthdate, 3 gender as int, 4 pathology, 5
         // height, 6 weight, 7 description), so a change to the table's column order breaks this
         // and the other readers. Only active is looked up by name. GetInt32 throws on a NULL in
         // columns 3, 5 or 6.
-        return new Patient(id, reader[1].ToString(), reader[2].ToString(), reader.GetInt32(3), reader[4].ToString(), reader.GetInt32(5), reader.GetInt32(6), reader[7].ToString(), reader.GetBoolean(reader.GetOrdinal("active")));
+        Patient patient = new Patient(id, reader[1].ToString(), reader[2].ToString(), reader.GetInt32(3), reader[4].ToString(), reader.GetInt32(5), reader.GetInt32(6), reader[7].ToString(), reader.GetBoolean(reader.GetOrdinal("active")));
+        reader.Close();
+        dbcmd.Dispose();
+        return patient;
             
     }
 
@@ -231,6 +236,8 @@ public class PatientDAO {
 
             patients.Add(patient);
         }
+        reader.Close();
+        dbcmd.Dispose();
         return patients;
     }
 
@@ -259,6 +266,8 @@ public class PatientDAO {
             Patient patient = new Patient(reader.GetInt32(0), reader[1].ToString(), reader[2].ToString(), reader.GetInt32(3), reader[4].ToString(), reader.GetInt32(5), reader.GetInt32(6), reader[7].ToString(), reader.GetBoolean(reader.GetOrdinal("active")));
             patients.Add(patient);
         }
+        reader.Close();
+        dbcmd.Dispose();
         return patients;
     }
 
@@ -288,6 +297,8 @@ public class PatientDAO {
             Patient patient = new Patient(reader.GetInt32(0), reader[1].ToString(), reader[2].ToString(), reader.GetInt32(3), reader[4].ToString(), reader.GetInt32(5), reader.GetInt32(6), reader[7].ToString(), reader.GetBoolean(reader.GetOrdinal("active")));
             patients.Add(patient);
         }
+        reader.Close();
+        dbcmd.Dispose();
         return patients;
     }
 
@@ -340,6 +351,8 @@ public class PatientDAO {
 
             patients.Add(patient);
         }
+        reader.Close();
+        dbcmd.Dispose();
         return patients;
     }
 }

@@ -168,11 +168,16 @@ public class ResultUpperLimbDAO
 
         if (!reader.Read())
         {
+            reader.Close();
+            dbcmd.Dispose();
             return null;
         }
         // Column 2 is skipped, and columns 0, 1, 6 and 7 are read as integers by position; a NULL
         // in any of these makes GetInt32 throw.
-        return new ResultsGait(reader.GetInt32(0), reader.GetInt32(1), reader[3].ToString(), reader[4].ToString(), reader[5].ToString(), reader.GetInt32(6), reader.GetInt32(7));
+        ResultsGait result = new ResultsGait(reader.GetInt32(0), reader.GetInt32(1), reader[3].ToString(), reader[4].ToString(), reader[5].ToString(), reader.GetInt32(6), reader.GetInt32(7));
+        reader.Close();
+        dbcmd.Dispose();
+        return result;
             
     }
 
@@ -191,6 +196,8 @@ public class ResultUpperLimbDAO
             ResultsGait result = new ResultsGait(reader.GetInt32(0), reader.GetInt32(1), reader[3].ToString(), reader[4].ToString(), reader[5].ToString(), reader.GetInt32(6), reader.GetInt32(7));
             results.Add(result);
         }
+        reader.Close();
+        dbcmd.Dispose();
         return results;
     }
 
@@ -210,6 +217,8 @@ public class ResultUpperLimbDAO
             ResultsGait result = new ResultsGait(reader.GetInt32(0), reader.GetInt32(1), reader[3].ToString(), reader[4].ToString(), reader[5].ToString(), reader.GetInt32(6), reader.GetInt32(7));
             results.Add(result);
         }
+        reader.Close();
+        dbcmd.Dispose();
         return results;
     }
 
@@ -229,11 +238,14 @@ public class ResultUpperLimbDAO
 
         if (!reader.Read())
         {
+            reader.Close();
+            dbcmd.Dispose();
             return lastSession;
         }
 
         lastSession = reader.GetInt32(0);
-   
+        reader.Close();
+        dbcmd.Dispose();
         return lastSession;
     }
 
@@ -256,6 +268,8 @@ public class ResultUpperLimbDAO
             int session = reader.GetInt32(0);
             sessions.Add(session);
         }
+        reader.Close();
+        dbcmd.Dispose();
         return sessions;
     }
 
@@ -276,6 +290,8 @@ public class ResultUpperLimbDAO
             ResultsGait result = new ResultsGait(reader.GetInt32(0), reader.GetInt32(1), reader[3].ToString(), reader[4].ToString(), reader[5].ToString(), reader.GetInt32(6), reader.GetInt32(7));
             results.Add(result);
         }
+        reader.Close();
+        dbcmd.Dispose();
         return results;
     }
 
