@@ -74,6 +74,8 @@ namespace Tests
                     Assert.Null(dao.getOne(999));
                     return 0;
                 });
+                // Found or not, a lookup leaves no handle on the database once its connection closes.
+                Assert.Equal(0, TestPlayer.OpenAfter(() => WithConnection(c => { new PatientDAO(c).getOne(999); return new PatientDAO(c).getOne(1); })));
             }
         }
 
@@ -125,6 +127,8 @@ namespace Tests
                     Assert.Single(dao.getByUserId(3));
                     return 0;
                 });
+                Assert.Equal(0, TestPlayer.OpenAfter(() => WithConnection(c => { new ResultUpperLimbDAO(c).getOne(999); return new ResultUpperLimbDAO(c).getOne(1); })));
+                Assert.Equal(0, TestPlayer.OpenAfter(() => WithConnection(c => new ResultUpperLimbDAO(c).getLastSessionUser(3))));
             }
         }
 
