@@ -3,7 +3,7 @@ using System.Data;
 using Mono.Data.Sqlite;
 
 
-public partial class dbinitialization : MonoBehaviour {
+public class dbinitialization : MonoBehaviour {
 
 	void Start () {
 
@@ -266,8 +266,8 @@ public partial class dbinitialization : MonoBehaviour {
 
 	/// <summary>
 	/// A table of ";"-separated curves, a left and a right column per name, with a mean row (tipo
-	/// 0) and a deviation row (tipo 1) per age band. The first commit has no reference curves: the
-	/// rows for age band 10, the only one read, hold the placeholder curve "0;0".
+	/// 0) and a deviation row (tipo 1) per age band. There are no reference curves yet: the rows for
+	/// age band 10, the only one read, hold the placeholder curve "0;0".
 	/// </summary>
 	void CreateCurveTable(IDbConnection dbconn, string table, string ageColumn, string[] curves){
 		string columns = "", definitions = "";
