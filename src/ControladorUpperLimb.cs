@@ -139,8 +139,7 @@ public class ControladorUpperLimb : MonoBehaviour
     {
         for (int j = 0; j < skip.Length; j++)
         {
-            float sk = skip[j];
-            if (i == sk)
+            if (i == skip[j])
             {
                 return true;
             }
@@ -318,7 +317,6 @@ public class ControladorUpperLimb : MonoBehaviour
         int type = Game_settings.game_Settings.gs_id_exercise;
 
         List<float> list = new List<float>();
-        List<float> list2 = new List<float>();
         string stringresult = "";
         int[] numberOfParams = new int[8] { 24, 6, 6, 6, 3, 9, 6, 6 };
         for (int i = 0; i < numberOfParams[type]; i++)
@@ -329,8 +327,6 @@ public class ControladorUpperLimb : MonoBehaviour
             if (i < numberOfParams[type] - 1)
                 stringresult += ";";
         }
-        for (int i = 0; i < numberResults[type]; i++)
-            list2.Add(list[i]);
         List<ParamCinem> paramCine = new List<ParamCinem>();
         ResultsGait rug = new ResultsGait(gs.patientActive.idPatient, "", stringresult, gs.gs_exercise_results[gs.gs_id_exercise].resultRepetitionList.Count, gs.session, list, paramCine);
         gs.gs_exercise_results[type].resultRepetitionList.Add(rug);

@@ -206,25 +206,24 @@ public class MarchAnalysis
         Hashtable paramete2 = calculosParam(repList.gait_Sacrum(), repList);
 
         #region Juntar dos hashtable
-        // paramete3 is the same table as paramete, not a copy. The swing and double-support
-        // entries from the sacrum-based indices overwrite the velocity-based ones in it.
-        Hashtable paramete3 = paramete;
-        paramete3["tOscIzq"] = paramete2["tOscIzq"];
-        paramete3["tOscDer"] = paramete2["tOscDer"];
-        paramete3["tOscIzqPor"] = paramete2["tOscIzqPor"];
-        paramete3["tOscDerPor"] = paramete2["tOscDerPor"];
-        paramete3["tApoyoBipodal1"] = paramete2["tApoyoBipodal1"];
-        paramete3["tApoyoBipodal2"] = paramete2["tApoyoBipodal2"];
-        paramete3["tApoyoBipodal"] = paramete2["tApoyoBipodal"];
-        paramete3["tApoyoBipodalPor"] = paramete2["tApoyoBipodalPor"];
+        // The swing and double-support entries from the sacrum-based indices overwrite the
+        // velocity-based ones.
+        paramete["tOscIzq"] = paramete2["tOscIzq"];
+        paramete["tOscDer"] = paramete2["tOscDer"];
+        paramete["tOscIzqPor"] = paramete2["tOscIzqPor"];
+        paramete["tOscDerPor"] = paramete2["tOscDerPor"];
+        paramete["tApoyoBipodal1"] = paramete2["tApoyoBipodal1"];
+        paramete["tApoyoBipodal2"] = paramete2["tApoyoBipodal2"];
+        paramete["tApoyoBipodal"] = paramete2["tApoyoBipodal"];
+        paramete["tApoyoBipodalPor"] = paramete2["tApoyoBipodalPor"];
         #endregion Juntar dos hashtable
 
-        if (paramete3 == null)
+        if (paramete == null)
             return false;
 
         // Positions 0, 1 and 4 of this list (speed, stride length, stride time) are the ones shown
         // in resultsInfo below.
-        parameEspacioTemporales = VariablesAMostrar(paramete3);
+        parameEspacioTemporales = VariablesAMostrar(paramete);
 
         // The localised text must split into at least six ';'-separated parts, because parts 3 to
         // 5 are read.

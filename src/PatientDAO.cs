@@ -169,7 +169,6 @@ public class PatientDAO {
 
 
         IDbDataParameter param = dbcmd.CreateParameter();
-        param = dbcmd.CreateParameter();
         param.DbType = DbType.String;
         param.ParameterName = "id";
         param.Value = patient.idPatient;
@@ -320,7 +319,6 @@ public class PatientDAO {
 
 
         IDbDataParameter param = dbcmd.CreateParameter();
-        param = dbcmd.CreateParameter();
         param.DbType = DbType.String;
         param.ParameterName = "id";
         param.Value = patient.idPatient;

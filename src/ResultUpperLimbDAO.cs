@@ -131,13 +131,11 @@ public class ResultUpperLimbDAO
 
 
         IDbDataParameter param = dbcmd.CreateParameter();
-        param = dbcmd.CreateParameter();
         param.DbType = DbType.Int32;
         param.ParameterName = "idUser";
         param.Value = idUser;
         dbcmd.Parameters.Add(param);
 
-        param = dbcmd.CreateParameter();
         param = dbcmd.CreateParameter();
         param.DbType = DbType.Int32;
         param.ParameterName = "idSession";

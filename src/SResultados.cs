@@ -297,10 +297,7 @@ public class SResultados : MonoBehaviour
     {
         foreach (int j in skip)
         {
-            // The int is widened to float before the comparison; for these small indices the
-            // result is the same as comparing ints.
-            float j1 = j;
-            if (i == j1)
+            if (i == j)
             {
                 return true;
             }
@@ -579,7 +576,7 @@ public class SResultados : MonoBehaviour
                 }
             }
 
-            avg /= (float)(window - 1);
+            avg /= window - 1;
             result.Add(avg);
         }
 
@@ -760,8 +757,6 @@ public class SResultados : MonoBehaviour
             }
         }
 
-        List<float[]> final = new List<float[]>(2);
-
         float[] upper = new float[100];
         float[] lower = new float[100];
 
@@ -771,16 +766,6 @@ public class SResultados : MonoBehaviour
             // The band is the mean plus or minus one deviation.
             upper[i] = mean[i] + resultdata[1][i];
             lower[i] = mean[i] - resultdata[1][i];
-        }
-
-        float min = float.PositiveInfinity;
-        
-        for (int i = 0; i < 100; i++)
-        {
-            if (lower[i] < min)
-            {
-                min = lower[i];
-            }           
         }
 
 
@@ -1387,8 +1372,6 @@ public class SResultados : MonoBehaviour
 
     IEnumerator ShowsReportPosturography(Patient user, string[] paths)
     {
-        int auxLang = MultilanguageManager.multilanguageManager.currentLen;
-
         string userName = user.name;
 
         ////FOR PDF PURPOSES the following characters are not NOT ALLOWED ON FILENAME ==> \ / : 

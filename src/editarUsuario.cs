@@ -93,11 +93,11 @@ public class editarUsuario : MonoBehaviour  {
         else {
             placeholdetext= "Pulsa aqui para editar";
         }
-        ((TextMeshProUGUI)campoNombre.placeholder).GetComponent<TextMeshProUGUI>().text = placeholdetext;
-        ((TextMeshProUGUI)campoAltura.placeholder).GetComponent<TextMeshProUGUI>().text = placeholdetext;
-        ((TextMeshProUGUI)campoObervaciones.placeholder).GetComponent<TextMeshProUGUI>().text = placeholdetext;
-        ((TextMeshProUGUI)campoPatologia.placeholder).GetComponent<TextMeshProUGUI>().text = placeholdetext;
-        ((TextMeshProUGUI)campoPeso.placeholder).GetComponent<TextMeshProUGUI>().text = placeholdetext;
+        campoNombre.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
+        campoAltura.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
+        campoObervaciones.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
+        campoPatologia.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
+        campoPeso.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
         MultilanguageManager.multilanguageManager.setTextsCreateUser(texts, ddDia, ddMes, ddAnyo, ddSexo, 5);
         textDialog.text = MultilanguageManager.multilanguageManager.GetTexts()[34];
 
@@ -205,16 +205,16 @@ public class editarUsuario : MonoBehaviour  {
     {
         Debug.Log("entra en validate values");
         // Index 0 means "not chosen" for every dropdown, so validation tests for 0.
-        int diaNac = ddDia.GetComponent<TMP_Dropdown>().value;
-        int mesNac = ddMes.GetComponent<TMP_Dropdown>().value;
-        int añoNac = ddAnyo.GetComponent<TMP_Dropdown>().value;
-        int sexoUser = ddSexo.GetComponent<TMP_Dropdown>().value;
+        int diaNac = ddDia.value;
+        int mesNac = ddMes.value;
+        int añoNac = ddAnyo.value;
+        int sexoUser = ddSexo.value;
        
-        nombreUsuario = campoNombre.GetComponent<TMP_InputField>().text;
-        observaciones = campoObervaciones.GetComponent<TMP_InputField>().text;
-        altura = campoAltura.GetComponent<TMP_InputField>().text;
-        peso = campoPeso.GetComponent<TMP_InputField>().text;
-        patologia = campoPatologia.GetComponent<TMP_InputField>().text;
+        nombreUsuario = campoNombre.text;
+        observaciones = campoObervaciones.text;
+        altura = campoAltura.text;
+        peso = campoPeso.text;
+        patologia = campoPatologia.text;
        
         Debug.Log("nombre" + nombreUsuario + " " + altura + " " + peso+ " dia "+ diaNac+ " mes "+ mesNac+ " año "+ añoNac+ " sexo "+ sexoUser+ " patologia "+ patologia);
         bool correctValues = true;
@@ -301,7 +301,7 @@ public class editarUsuario : MonoBehaviour  {
                 formatDia = ddDia.value.ToString();
             }
 
-            if (ddMes.GetComponent<TMP_Dropdown>().value < 10)
+            if (ddMes.value < 10)
             {
 
                 // The month index is used as the month number, for example 3 becomes "03".
@@ -312,19 +312,19 @@ public class editarUsuario : MonoBehaviour  {
             {
                 formatMes = ddMes.value.ToString();
             }
-            int añoNac = ddAnyo.GetComponent<TMP_Dropdown>().value;
+            int añoNac = ddAnyo.value;
             anioText = ddAnyo.options[añoNac].text;
 
-            int sexoUser = ddSexo.GetComponent<TMP_Dropdown>().value;
+            int sexoUser = ddSexo.value;
             sexoUsuario = ddSexo.options[sexoUser].text;
             Debug.Log("sexo " + sexoUsuario);
 
 
-            nombreUsuario = campoNombre.GetComponent<TMP_InputField>().text;
-            observaciones = campoObervaciones.GetComponent<TMP_InputField>().text;
-            altura = campoAltura.GetComponent<TMP_InputField>().text;
-            peso = campoPeso.GetComponent<TMP_InputField>().text;
-            patologia = campoPatologia.GetComponent<TMP_InputField>().text;
+            nombreUsuario = campoNombre.text;
+            observaciones = campoObervaciones.text;
+            altura = campoAltura.text;
+            peso = campoPeso.text;
+            patologia = campoPatologia.text;
 
             int a = Convert.ToInt32(altura);
             int pes = Convert.ToInt32(peso);
@@ -397,11 +397,11 @@ public class editarUsuario : MonoBehaviour  {
         patientCharged = Game_settings.game_Settings.patientActive;
 
         // The static copies are filled at the same time as the input fields.
-        nombreUsuario = campoNombre.GetComponent<TMP_InputField>().text = patientCharged.name;
-        observaciones = campoObervaciones.GetComponent<TMP_InputField>().text = patientCharged.description;
-        altura = campoAltura.GetComponent<TMP_InputField>().text = patientCharged.height.ToString();
-        peso = campoPeso.GetComponent<TMP_InputField>().text = patientCharged.weight.ToString();
-        patologia = campoPatologia.GetComponent<TMP_InputField>().text = patientCharged.pathology.ToString();
+        nombreUsuario = campoNombre.text = patientCharged.name;
+        observaciones = campoObervaciones.text = patientCharged.description;
+        altura = campoAltura.text = patientCharged.height.ToString();
+        peso = campoPeso.text = patientCharged.weight.ToString();
+        patologia = campoPatologia.text = patientCharged.pathology.ToString();
 
         ddSexo.value = (patientCharged.gender);
         chargeDdateDropdown();

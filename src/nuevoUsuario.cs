@@ -165,16 +165,16 @@ public class nuevoUsuario : MonoBehaviour
     /// </summary>
     public bool validateValues()
     {
-        int dia = ddDia.GetComponent<TMP_Dropdown>().value;
-        int mes = ddMes.GetComponent<TMP_Dropdown>().value;
-        int anyo = ddAnyo.GetComponent<TMP_Dropdown>().value;
-        int sexo = ddSexo.GetComponent<TMP_Dropdown>().value;
+        int dia = ddDia.value;
+        int mes = ddMes.value;
+        int anyo = ddAnyo.value;
+        int sexo = ddSexo.value;
         // cogemos el valor de campos de entrada de texto
-        nombreUsuario = campoNombre.GetComponent<TMP_InputField>().text;
-        observaciones = campoObervaciones.GetComponent<TMP_InputField>().text;
-        altura = campoAltura.GetComponent<TMP_InputField>().text;
-        peso = campoPeso.GetComponent<TMP_InputField>().text;
-        patologia = campoPatologia.GetComponent<TMP_InputField>().text;
+        nombreUsuario = campoNombre.text;
+        observaciones = campoObervaciones.text;
+        altura = campoAltura.text;
+        peso = campoPeso.text;
+        patologia = campoPatologia.text;
         UnityEngine.Debug.Log("nombre" + nombreUsuario + " " + altura + " " + peso + " dia " + dia + " mes " + mes + " año " + anyo + " sexo " + sexo + " patologia " + patologia);
         // Queries the database before any field check, so the lookup runs even when the name is
         // empty.
@@ -224,7 +224,7 @@ public class nuevoUsuario : MonoBehaviour
             {
                 formatDia = ddDia.value.ToString();
             }
-            if (ddMes.GetComponent<TMP_Dropdown>().value < 10)
+            if (ddMes.value < 10)
             {
                 formatMes = "0" + ddMes.value.ToString();
             }
@@ -232,16 +232,16 @@ public class nuevoUsuario : MonoBehaviour
             {
                 formatMes = ddMes.value.ToString();
             }
-            int anio = ddAnyo.GetComponent<TMP_Dropdown>().value;
+            int anio = ddAnyo.value;
             anioText = ddAnyo.options[anio].text;
-            int sexo = ddSexo.GetComponent<TMP_Dropdown>().value;
+            int sexo = ddSexo.value;
             sexoUsuario = ddSexo.options[sexo].text;
-            patologia = campoPatologia.GetComponent<TMP_InputField>().text;
-            nombreUsuario = campoNombre.GetComponent<TMP_InputField>().text;
+            patologia = campoPatologia.text;
+            nombreUsuario = campoNombre.text;
             //cogemos valores del formulario
-            observaciones = campoObervaciones.GetComponent<TMP_InputField>().text;
-            altura = campoAltura.GetComponent<TMP_InputField>().text;
-            peso = campoPeso.GetComponent<TMP_InputField>().text;
+            observaciones = campoObervaciones.text;
+            altura = campoAltura.text;
+            peso = campoPeso.text;
             // Empty height or weight is stored as 0; any other text that is not an integer makes
             // Convert.ToInt32 throw, and the patient is not inserted.
             if (altura == "")

@@ -22,7 +22,7 @@ public class pdfBuilder : MonoBehaviour
         byte[] bytes = System.IO.File.ReadAllBytes(path);
         tempTexture.LoadImage(bytes);
         Vector2 referenceImageSize = new Vector2(tempTexture.width, tempTexture.height);
-        float imgRatio = (float)referenceImageSize.x / (float)referenceImageSize.y;
+        float imgRatio = referenceImageSize.x / referenceImageSize.y;
         int width = PatientPage.width - 20;
         int height = (int)(PatientPage.width / imgRatio);
         return new Vector2(width, height);
