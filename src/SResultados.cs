@@ -1142,7 +1142,7 @@ public class SResultados : MonoBehaviour
         FileStream file = new FileStream(fileLocation + "/" + nombre, FileMode.OpenOrCreate);
         string[] multiLang = MultilanguageManager.multilanguageManager.GetTexts();
         // The second-to-last translated text is the "saved to" prefix.
-        string filepath = multiLang[multiLang.Length - 2] + " C:/SELDELOR/Gait/Reports_Excel";
+        string filepath = multiLang[multiLang.Length - 2] + " " + fileLocation;
         textToFill[0].text = filepath;
 
         StreamWriter writer = new StreamWriter(file, Encoding.Default);
@@ -1451,7 +1451,7 @@ public class SResultados : MonoBehaviour
         }
         FileStream file = new FileStream(fileLocation + "/" + nombre, FileMode.OpenOrCreate);
         string[] multiLang = MultilanguageManager.multilanguageManager.GetTexts();
-        string filepath = multiLang[multiLang.Length - 2] + " C:/SELDELOR/Gait/Reports_RawData";
+        string filepath = multiLang[multiLang.Length - 2] + " " + fileLocation;
         textToFill[0].text = filepath;
 
         StreamWriter writer = new StreamWriter(file, Encoding.Default);

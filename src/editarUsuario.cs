@@ -86,8 +86,8 @@ public class editarUsuario : MonoBehaviour  {
         panelDialog.SetActive(false);
         string placeholdetext="";
 
-        // Language 0 is treated as English; any other value gets the Spanish placeholder.
-        if (MultilanguageManager.multilanguageManager.currentLen == 0){
+        // Any language other than English gets the Spanish placeholder.
+        if (MultilanguageManager.multilanguageManager.currentLen == (int)MultilanguageManager.Languages.EN){
             placeholdetext = "Click here to edit";
         }
         else {

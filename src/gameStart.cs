@@ -13,14 +13,14 @@ public class gameStart : MonoBehaviour {
     // Use this for initialization
     void Start () {
 
-        // Any installed UI culture name containing "es" selects language 1, otherwise language 0.
+        // Any installed UI culture name containing "es" selects Spanish, otherwise English.
         if (System.Globalization.CultureInfo.InstalledUICulture.Name.Contains("es"))
         {
-            setLanguage(1);
+            setLanguage((int)MultilanguageManager.Languages.ES);
         }
         else
         {
-            setLanguage(0);
+            setLanguage((int)MultilanguageManager.Languages.EN);
         }
         // Sets the thread culture to en-US after the language is chosen, so number and date
         // formatting do not follow the system locale.
@@ -71,7 +71,7 @@ public class gameStart : MonoBehaviour {
         if (!Directory.Exists(sourcepath))
         {
 
-            Directory.CreateDirectory(@"C:/NRHB/Downloads/");
+            Directory.CreateDirectory(sourcepath);
         }
     }
 
@@ -82,7 +82,7 @@ public class gameStart : MonoBehaviour {
         if (!Directory.Exists(sourcepath))
         {
 
-            Directory.CreateDirectory(@"C:/NRHB/Downloads/Posturography");
+            Directory.CreateDirectory(sourcepath);
         }
     }
 

@@ -55,7 +55,7 @@ public class nuevoUsuario : MonoBehaviour
         ddAnyo.ClearOptions();
         ddSexo.ClearOptions();
         string placeHolder = "";
-        if (MultilanguageManager.multilanguageManager.currentLen == 0)
+        if (MultilanguageManager.multilanguageManager.currentLen == (int)MultilanguageManager.Languages.EN)
         {
             placeHolder = "Click here to edit";
         }

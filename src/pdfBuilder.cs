@@ -35,13 +35,13 @@ public class pdfBuilder : MonoBehaviour
 
     private IEnumerator buildPDF(string resourcespath, bool[] ExerciseFinished, string[] paths, string background, string buildpath)
     {
-        // Language 0 maps to 1 and 1 to 0; any other value leaves the previous setting.
+        // English maps to 1 and Spanish to 0; any other value leaves the previous setting.
         switch (MultilanguageManager.multilanguageManager.currentLen)
         {
-            case 0:
+            case (int)MultilanguageManager.Languages.EN:
                 language = 1;
                 break;
-            case 1:
+            case (int)MultilanguageManager.Languages.ES:
                 language = 0;
                 break;
         }
