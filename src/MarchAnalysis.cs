@@ -72,12 +72,12 @@ public class MarchAnalysis
             Vector3 f2Right = currentFrames[i - 1].getAnkleR() - currentFrames[i - 1].getSpine();
             Vector3 f3Right = currentFrames[i].getAnkleR() - currentFrames[i].getSpine();
 
-            // Despite the "Left" in their names, these are distances between the left and right
-            // ankle offsets within one frame. diff3 is the oldest frame and diff1 the newest. So
-            // diff3 > diff2 > diff1 means the two ankles are getting closer over the window.
-            float diff3FramesLeft = Vector3.Distance(f1Left, f1Right);
-            float diff2FramesLeft = Vector3.Distance(f2Left, f2Right);
-            float diff1FramesLeft = Vector3.Distance(f3Left, f3Right);
+            // Distances between the left and right ankle offsets within frames 1, 2 and 3 of the
+            // window, oldest first. So ankleGap1 > ankleGap2 > ankleGap3 means the two ankles are
+            // getting closer over the window.
+            float ankleGap1 = Vector3.Distance(f1Left, f1Right);
+            float ankleGap2 = Vector3.Distance(f2Left, f2Right);
+            float ankleGap3 = Vector3.Distance(f3Left, f3Right);
 
             #region RecordMinVerticalPosition
             //Si los pies están a la misma altura se comprueba si es la menor alrua
@@ -115,7 +115,7 @@ public class MarchAnalysis
                 // strictly decreasing, the left ankle's height stable within 10% from frame to
                 // frame, and the inter-ankle gap shrinking. The state it moves to is LStance,
                 // because the left foot now carries the weight.
-                if (f1Right.z > f2Right.z && f2Right.z > f3Right.z && IsDifferenceMinimal(f1Left.y, f2Left.y, 0.1f) && IsDifferenceMinimal(f2Left.y, f3Left.y, 0.1f) && diff3FramesLeft > diff2FramesLeft && diff2FramesLeft > diff1FramesLeft)
+                if (f1Right.z > f2Right.z && f2Right.z > f3Right.z && IsDifferenceMinimal(f1Left.y, f2Left.y, 0.1f) && IsDifferenceMinimal(f2Left.y, f3Left.y, 0.1f) && ankleGap1 > ankleGap2 && ankleGap2 > ankleGap3)
                 {
                     currentStep = MarchSteps.LStance;
                     return "Right Rise";
@@ -143,9 +143,8 @@ public class MarchAnalysis
             if (currentStep == MarchSteps.Standby || currentStep == MarchSteps.Bipode || currentStep == MarchSteps.RStance)
             {
                 // Mirror of the right rise test with the sides swapped. It still uses the same
-                // diff3/diff2/diff1 ankle-gap values, which compare both feet. The state moves to
-                // RStance.
-                if (f1Left.z > f2Left.z && f2Left.z > f3Left.z && IsDifferenceMinimal(f1Right.y, f2Right.y, 0.1f) && IsDifferenceMinimal(f2Right.y, f3Right.y, 0.1f) && diff3FramesLeft > diff2FramesLeft && diff2FramesLeft > diff1FramesLeft)
+                // ankle-gap values, which compare both feet. The state moves to RStance.
+                if (f1Left.z > f2Left.z && f2Left.z > f3Left.z && IsDifferenceMinimal(f1Right.y, f2Right.y, 0.1f) && IsDifferenceMinimal(f2Right.y, f3Right.y, 0.1f) && ankleGap1 > ankleGap2 && ankleGap2 > ankleGap3)
                 {
                     currentStep = MarchSteps.RStance;
                     return "Left Rise";
@@ -199,31 +198,31 @@ public class MarchAnalysis
         List<Frame> orderedFrameList = new List<Frame>(frameList);
 
         //Sacamos el objeto Repeticion
-        Repeticion repList = new Repeticion(MovMeanFilter(EstimateLinealRegression(orderedFrameList)));
+        Repeticion rep = new Repeticion(MovMeanFilter(EstimateLinealRegression(orderedFrameList)));
         // Sacamos los parámetros de velocidad, espacio y tiempo
-        Hashtable paramete = calculosParam(repList.gait_Velocity(), repList);
+        Hashtable velocityParams = calculosParam(rep.gait_Velocity(), rep);
         // Sacamos los parámetros del sacro, tiempo de oscilación y de apoyo bipodal
-        Hashtable paramete2 = calculosParam(repList.gait_Sacrum(), repList);
+        Hashtable sacrumParams = calculosParam(rep.gait_Sacrum(), rep);
 
         #region Juntar dos hashtable
         // The swing and double-support entries from the sacrum-based indices overwrite the
         // velocity-based ones.
-        paramete["tOscIzq"] = paramete2["tOscIzq"];
-        paramete["tOscDer"] = paramete2["tOscDer"];
-        paramete["tOscIzqPor"] = paramete2["tOscIzqPor"];
-        paramete["tOscDerPor"] = paramete2["tOscDerPor"];
-        paramete["tApoyoBipodal1"] = paramete2["tApoyoBipodal1"];
-        paramete["tApoyoBipodal2"] = paramete2["tApoyoBipodal2"];
-        paramete["tApoyoBipodal"] = paramete2["tApoyoBipodal"];
-        paramete["tApoyoBipodalPor"] = paramete2["tApoyoBipodalPor"];
+        velocityParams["tOscIzq"] = sacrumParams["tOscIzq"];
+        velocityParams["tOscDer"] = sacrumParams["tOscDer"];
+        velocityParams["tOscIzqPor"] = sacrumParams["tOscIzqPor"];
+        velocityParams["tOscDerPor"] = sacrumParams["tOscDerPor"];
+        velocityParams["tApoyoBipodal1"] = sacrumParams["tApoyoBipodal1"];
+        velocityParams["tApoyoBipodal2"] = sacrumParams["tApoyoBipodal2"];
+        velocityParams["tApoyoBipodal"] = sacrumParams["tApoyoBipodal"];
+        velocityParams["tApoyoBipodalPor"] = sacrumParams["tApoyoBipodalPor"];
         #endregion Juntar dos hashtable
 
-        if (paramete == null)
+        if (velocityParams == null)
             return false;
 
         // Positions 0, 1 and 4 of this list (speed, stride length, stride time) are the ones shown
         // in resultsInfo below.
-        parameEspacioTemporales = VariablesAMostrar(paramete);
+        parameEspacioTemporales = VariablesAMostrar(velocityParams);
 
         // The localised text must split into at least six ';'-separated parts, because parts 3 to
         // 5 are read.
@@ -235,9 +234,9 @@ public class MarchAnalysis
         
         // The same index arrays are stored in every ParamCinem entry, so all the curves share one
         // set of contact frames.
-        List<int>[] indices = repList.gait_Velocity();
+        List<int>[] indices = rep.gait_Velocity();
 
-        List<List<float>> parametrosCinemat = calculosParamCinem(indices, repList);
+        List<List<float>> parametrosCinemat = calculosParamCinem(indices, rep);
 
         // parametrosCinemat has 49 lists and listaVariablesGrap has 49 names, so they are paired
         // by position.
@@ -581,8 +580,8 @@ public class MarchAnalysis
         int paso1, paso2;
         int limite, indice;
 
-        Vector3 posL, posR;
-        float iz = 0, der = 0;
+        Vector3 posAnkle, posFoot;
+        float dx = 0, dz = 0;
         float inclinIzq = 0, inclinDer = 0;
         float angPasoIzq = 0, angPasoDer = 0;
         float angPasoIzqBal = 0, angPasoDerBal = 0;
@@ -900,22 +899,22 @@ public class MarchAnalysis
                         {
                             for (int k = calcaneL[0]; k < calcaneL[(calcaneL.Count - 1)]; k++)
                             {
-                                posL = rep.Frames[k].getAnkleL();
-                                posR = rep.Frames[k].getFootL();
-                                iz = Math.Abs(posR.x - posL.x);
-                                der = Math.Abs(posL.z - posR.z);
+                                posAnkle = rep.Frames[k].getAnkleL();
+                                posFoot = rep.Frames[k].getFootL();
+                                dx = Math.Abs(posFoot.x - posAnkle.x);
+                                dz = Math.Abs(posAnkle.z - posFoot.z);
                                 // Foot angle is atan(|dx| / |dz|) between the ankle and foot
                                 // joints, in degrees. Example: dx 0.03 and dz 0.10 give atan(0.3),
                                 // about 16.7°. If dz is 0 the float division gives infinity and
                                 // 90°. If both are 0 the result is NaN, which fails the comparison
                                 // and is ignored.
-                                inclinIzq = (float)Math.Atan(iz / der) * Mathf.Rad2Deg;
+                                inclinIzq = (float)Math.Atan(dx / dz) * Mathf.Rad2Deg;
                                 // Only the largest angle magnitude seen is kept. Its sign shows
                                 // which side of the ankle the foot points to: negative for the
                                 // left foot when the foot's x is greater.
                                 if (inclinIzq > Math.Abs(angPasoIzqBal))
                                 {
-                                    if (posR.x > posL.x)
+                                    if (posFoot.x > posAnkle.x)
                                     {
                                         angPasoIzqBal = -inclinIzq;
                                         angPasoIzq = 0;
@@ -954,14 +953,14 @@ public class MarchAnalysis
                             // the next left contact.
                             for (int j = spread[i - 1]; j < limite; j++)
                             {
-                                posL = rep.Frames[j].getAnkleL();
-                                posR = rep.Frames[j].getFootL();
-                                iz = Math.Abs(posR.x - posL.x);
-                                der = Math.Abs(posL.z - posR.z);
-                                inclinIzq = (float)Math.Atan(iz / der) * Mathf.Rad2Deg;
+                                posAnkle = rep.Frames[j].getAnkleL();
+                                posFoot = rep.Frames[j].getFootL();
+                                dx = Math.Abs(posFoot.x - posAnkle.x);
+                                dz = Math.Abs(posAnkle.z - posFoot.z);
+                                inclinIzq = (float)Math.Atan(dx / dz) * Mathf.Rad2Deg;
                                 if (inclinIzq > Math.Abs(angPasoIzqBal))
                                 {
-                                    if (posR.x > posL.x)
+                                    if (posFoot.x > posAnkle.x)
                                     {
                                         angPasoIzqBal = -inclinIzq;
                                     }
@@ -993,14 +992,14 @@ public class MarchAnalysis
                             // that follows it.
                             for (int j = calcaneL[i - 1]; j < limite; j++)
                             {
-                                posL = rep.Frames[j].getAnkleL();
-                                posR = rep.Frames[j].getFootL();
-                                iz = Math.Abs(posR.x - posL.x);
-                                der = Math.Abs(posL.z - posR.z);
-                                inclinIzq = (float)Math.Atan(iz / der) * Mathf.Rad2Deg;
+                                posAnkle = rep.Frames[j].getAnkleL();
+                                posFoot = rep.Frames[j].getFootL();
+                                dx = Math.Abs(posFoot.x - posAnkle.x);
+                                dz = Math.Abs(posAnkle.z - posFoot.z);
+                                inclinIzq = (float)Math.Atan(dx / dz) * Mathf.Rad2Deg;
                                 if (inclinIzq > Math.Abs(angPasoIzq))
                                 {
-                                    if (posR.x > posL.x)
+                                    if (posFoot.x > posAnkle.x)
                                     {
                                         angPasoIzq = -inclinIzq;
                                     }
@@ -1016,18 +1015,18 @@ public class MarchAnalysis
                         {
                             for (int k = calcaneR[0]; k < calcaneR[(calcaneR.Count - 1)]; k++)
                             {
-                                posL = rep.Frames[k].getAnkleR();
-                                posR = rep.Frames[k].getFootR();
-                                iz = Math.Abs(posR.x - posL.x);
-                                der = Math.Abs(posL.z - posR.z);
-                                inclinDer = (float)Math.Atan(iz / der) * Mathf.Rad2Deg;
+                                posAnkle = rep.Frames[k].getAnkleR();
+                                posFoot = rep.Frames[k].getFootR();
+                                dx = Math.Abs(posFoot.x - posAnkle.x);
+                                dz = Math.Abs(posAnkle.z - posFoot.z);
+                                inclinDer = (float)Math.Atan(dx / dz) * Mathf.Rad2Deg;
                                 if (inclinDer > Math.Abs(angPasoDerBal))
                                 {
                                     // The sign is mirrored from the left side: for the right foot
                                     // a foot x smaller than the ankle x gives a negative angle.
                                     // Both feet therefore share one convention for inward and
                                     // outward.
-                                    if (posR.x < posL.x)
+                                    if (posFoot.x < posAnkle.x)
                                     {
                                         angPasoDerBal = -inclinDer;
                                         angPasoDer = 0;
@@ -1061,14 +1060,14 @@ public class MarchAnalysis
 
                             for (int j = spread1[i - 1]; j < limite; j++)
                             {
-                                posL = rep.Frames[j].getAnkleR();
-                                posR = rep.Frames[j].getFootR();
-                                iz = Math.Abs(posR.x - posL.x);
-                                der = Math.Abs(posL.z - posR.z);
-                                inclinDer = (float)Math.Atan(iz / der) * Mathf.Rad2Deg;
+                                posAnkle = rep.Frames[j].getAnkleR();
+                                posFoot = rep.Frames[j].getFootR();
+                                dx = Math.Abs(posFoot.x - posAnkle.x);
+                                dz = Math.Abs(posAnkle.z - posFoot.z);
+                                inclinDer = (float)Math.Atan(dx / dz) * Mathf.Rad2Deg;
                                 if (inclinDer > Math.Abs(angPasoDerBal))
                                 {
-                                    if (posR.x < posL.x)
+                                    if (posFoot.x < posAnkle.x)
                                     {
                                         angPasoDerBal = -inclinDer;
                                     }
@@ -1098,14 +1097,14 @@ public class MarchAnalysis
 
                             for (int j = calcaneR[i - 1]; j < limite; j++)
                             {
-                                posL = rep.Frames[j].getAnkleR();
-                                posR = rep.Frames[j].getFootR();
-                                iz = Math.Abs(posR.x - posL.x);
-                                der = Math.Abs(posL.z - posR.z);
-                                inclinDer = (float)Math.Atan(iz / der) * Mathf.Rad2Deg;
+                                posAnkle = rep.Frames[j].getAnkleR();
+                                posFoot = rep.Frames[j].getFootR();
+                                dx = Math.Abs(posFoot.x - posAnkle.x);
+                                dz = Math.Abs(posAnkle.z - posFoot.z);
+                                inclinDer = (float)Math.Atan(dx / dz) * Mathf.Rad2Deg;
                                 if (inclinDer > Math.Abs(angPasoDer))
                                 {
-                                    if (posR.x < posL.x)
+                                    if (posFoot.x < posAnkle.x)
                                     {
                                         angPasoDer = -inclinDer;
                                     }
@@ -1126,14 +1125,14 @@ public class MarchAnalysis
                             // frames give frames 22 to 198.
                             for (int k = (int)Math.Round(rep.Frames.Count * 0.1f) + 2; k < rep.Frames.Count - 1; k++)
                             {
-                                posL = rep.Frames[k].getAnkleL();
-                                posR = rep.Frames[k].getFootL();
-                                iz = Math.Abs(posR.x - posL.x);
-                                der = Math.Abs(posL.z - posR.z);
-                                inclinIzq = (float)Math.Atan(iz / der) * Mathf.Rad2Deg;
+                                posAnkle = rep.Frames[k].getAnkleL();
+                                posFoot = rep.Frames[k].getFootL();
+                                dx = Math.Abs(posFoot.x - posAnkle.x);
+                                dz = Math.Abs(posAnkle.z - posFoot.z);
+                                inclinIzq = (float)Math.Atan(dx / dz) * Mathf.Rad2Deg;
                                 if (inclinIzq > Math.Abs(angPasoIzqBal))
                                 {
-                                    if (posR.x > posL.x)
+                                    if (posFoot.x > posAnkle.x)
                                     {
                                         angPasoIzqBal = -inclinIzq;
                                         angPasoIzq = 0;
@@ -1144,14 +1143,14 @@ public class MarchAnalysis
                                         angPasoIzq = 0;
                                     }
                                 }
-                                posL = rep.Frames[k].getAnkleR();
-                                posR = rep.Frames[k].getFootR();
-                                iz = Math.Abs(posR.x - posL.x);
-                                der = Math.Abs(posL.z - posR.z);
-                                inclinDer = (float)Math.Atan(iz / der) * Mathf.Rad2Deg;
+                                posAnkle = rep.Frames[k].getAnkleR();
+                                posFoot = rep.Frames[k].getFootR();
+                                dx = Math.Abs(posFoot.x - posAnkle.x);
+                                dz = Math.Abs(posAnkle.z - posFoot.z);
+                                inclinDer = (float)Math.Atan(dx / dz) * Mathf.Rad2Deg;
                                 if (inclinDer > Math.Abs(angPasoDerBal))
                                 {
-                                    if (posR.x < posL.x)
+                                    if (posFoot.x < posAnkle.x)
                                     {
                                         angPasoDerBal = -inclinDer;
                                         angPasoDer = 0;

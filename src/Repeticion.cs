@@ -216,8 +216,8 @@ public class Repeticion
     /// </summary>
     public List<int>[] gait_Sacrum() {
 
-        float dif = 0, difMaxPosIzq = -100, difMaxPosDer = -100;
-        int index_HS_IZQ = 0, index_HS_DER = 0;
+        float dif = 0, difMaxHeelStrike = -100, difMaxToeOff = -100;
+        int indexHeelStrike = 0, indexToeOff = 0;
         List<int>[] retindex = new List<int>[4];
 
         for (int foot = 0; foot < 2; foot++) {
@@ -231,8 +231,8 @@ public class Repeticion
 
             List<int> heelStrike = new List<int>();
             List<int> takeOff = new List<int>();
-            difMaxPosIzq = -100;
-            difMaxPosDer = -100;
+            difMaxHeelStrike = -100;
+            difMaxToeOff = -100;
 
 
             for (int i = 0; i < Frames.Count; i++) {
@@ -265,16 +265,16 @@ public class Repeticion
 
                         // A gap is never negative, so −100 means no candidate; a candidate is
                         // recorded only after at least one frame with a gap above zero.
-                        if (difMaxPosIzq > 0)
+                        if (difMaxHeelStrike > 0)
                         {
-                            heelStrike.Add(index_HS_IZQ);
-                            difMaxPosIzq = -100;
+                            heelStrike.Add(indexHeelStrike);
+                            difMaxHeelStrike = -100;
                         }
 
                         dif = Math.Abs(anklePointZ[i] - spineBasePointZ[i]);
-                        if (dif > difMaxPosDer) {
-                            difMaxPosDer = dif;
-                            index_HS_DER = i;
+                        if (dif > difMaxToeOff) {
+                            difMaxToeOff = dif;
+                            indexToeOff = i;
                         }
 
                     }
@@ -283,27 +283,27 @@ public class Repeticion
                     {
 
 
-                        if (difMaxPosDer > 0)
+                        if (difMaxToeOff > 0)
                         {
                             if (heelStrike.Count > takeOff.Count)
                             {
-                                takeOff.Add(index_HS_DER);
+                                takeOff.Add(indexToeOff);
                             }
-                            difMaxPosDer = -100;
+                            difMaxToeOff = -100;
                         }
 
                         dif = Math.Abs(anklePointZ[i] - spineBasePointZ[i]);
-                        if (dif > difMaxPosIzq)
+                        if (dif > difMaxHeelStrike)
                         {
-                            difMaxPosIzq = dif;
-                            index_HS_IZQ = i;
+                            difMaxHeelStrike = dif;
+                            indexHeelStrike = i;
                         }
 
                         // In this phase, a foot not above its ankle also replaces the toe-off
                         // index without updating the stored gap.
                         if (footPointY[i] <= anklePointY[i])
                         {
-                            index_HS_DER = i;
+                            indexToeOff = i;
                         }
 
                     }
