@@ -292,8 +292,8 @@ public class ControladorUpperLimb : MonoBehaviour
         if (Game_settings.game_Settings.gs_exercise_results[type].resultRepetitionList.Count > 0)
         {
             IDbConnection dbconn = dbconnection.openConection();
-            ResultUpperLimbDAO s2 = new ResultUpperLimbDAO(dbconn);
-            s2.delete(Game_settings.game_Settings.patientActive.idPatient, Game_settings.game_Settings.session, Game_settings.game_Settings.gs_id_exercise);
+            ResultUpperLimbDAO daoResult = new ResultUpperLimbDAO(dbconn);
+            daoResult.delete(Game_settings.game_Settings.patientActive.idPatient, Game_settings.game_Settings.session, Game_settings.game_Settings.gs_id_exercise);
             dbconn.Close();
         }
 
@@ -344,12 +344,12 @@ public class ControladorUpperLimb : MonoBehaviour
         chartData.series.Clear();
         int type = Game_settings.game_Settings.gs_id_exercise;
 
-        int v = 5;
+        int shownRepetitions = 5;
 
         if (type > 4)
         {
             chartData.gameObject.GetComponent<ChartOptions>().legend.horizontalRows = 2;
-            v = 3;
+            shownRepetitions = 3;
         }
 
         Series[] series = new Series[numberResults[type]];
@@ -361,8 +361,8 @@ public class ControladorUpperLimb : MonoBehaviour
         }
 
         // The start index is clamped at 0, so with 2 results both are drawn, and with 8 results
-        // and v = 5 repetitions 4 to 8 are labeled.
-        for (int i = results.Count - v < 0 ? 0 : results.Count - v; i < results.Count; ++i)
+        // and 5 repetitions shown, 4 to 8 are labeled.
+        for (int i = results.Count - shownRepetitions < 0 ? 0 : results.Count - shownRepetitions; i < results.Count; ++i)
         {
             var r = results[i];
             string[] texts = MultilanguageManager.multilanguageManager.GetTexts();
@@ -393,8 +393,8 @@ public class ControladorUpperLimb : MonoBehaviour
     public void saveInBBDD(ResultsGait resultUpperLimb, int idSession)
     {
         IDbConnection dbconn = dbconnection.openConection();
-        ResultUpperLimbDAO s2 = new ResultUpperLimbDAO(dbconn);
-        s2.addResultUpperLimb(resultUpperLimb);
+        ResultUpperLimbDAO daoResult = new ResultUpperLimbDAO(dbconn);
+        daoResult.addResultUpperLimb(resultUpperLimb);
         // Opens its own connection, so two connections are open at the same time during this call.
         finishSession(idSession);
         dbconn.Close();

@@ -151,14 +151,14 @@ public class DataTester : MonoBehaviour
 
     private List<float[]>[] getCycles(List<int>[] indexes, float[] data)
     {
-        List<float[]> rightStepCyle = getFootCycle(indexes, data, 2, 0);
+        List<float[]> leftStepCycle = getFootCycle(indexes, data, 2, 0);
 
-        List<float[]> leftStepCyle = getFootCycle(indexes, data, 3, 1);
+        List<float[]> rightStepCycle = getFootCycle(indexes, data, 3, 1);
 
 
         List<List<float[]>> cyclesList = new List<List<float[]>>();
-        cyclesList.Add(rightStepCyle);
-        cyclesList.Add(leftStepCyle);
+        cyclesList.Add(leftStepCycle);
+        cyclesList.Add(rightStepCycle);
 
         return cyclesList.ToArray();
     }
@@ -170,7 +170,7 @@ public class DataTester : MonoBehaviour
     /// </summary>
     private List<float[]> getFootCycle(List<int>[] indexes, float[] data, int startIndex, int endIndex)
     {
-        List<float[]> left = new List<float[]>();
+        List<float[]> cycles = new List<float[]>();
         for (int i = 0; i < (indexes[startIndex].Count); i++)
         {
             List<float> temp = new List<float>();
@@ -178,10 +178,10 @@ public class DataTester : MonoBehaviour
             {
                 temp.Add(data[j]);
             }
-            left.Add(temp.ToArray());
+            cycles.Add(temp.ToArray());
         }
 
-        return left;
+        return cycles;
     }
 
 

@@ -43,7 +43,7 @@ public class MarchController : MonoBehaviour {
         LeftUpperLeg, LeftLowerLeg, LeftFoot, LeftToes, RightUpperLeg, RightLowerLeg, RightFoot, RightToes, LeftShoulder, RightShoulder; // variables documentacion
     private Patient patient;
     private Quaternion shoulderRRotation;
-    private char splitArraySumbol = ',';
+    private char splitArraySymbol = ',';
 
     List<float> SpeedValues = new List<float>();
 

@@ -100,7 +100,7 @@ public class SResultados : MonoBehaviour
     public Button buttonNoseTarget;
 
     private string header;
-    private string mean;
+    private string patientData;
     public bool pdfDone;
 
     private List<TextMeshProUGUI> titlesText = new List<TextMeshProUGUI>();
@@ -392,14 +392,14 @@ public class SResultados : MonoBehaviour
     void FillCharts()
     {
 
-        var array = new List<Chart>();
+        var charts = new List<Chart>();
         // Panels 0 and 1 hold no charts. Chart j is paired with dataNames[j] and titles[j], so the
         // charts found in panels from index 2 on must appear in the same order as dataNames.
         for (int i = 2; i < panelsGO.Length; i++)
         {
             foreach (Chart chart in panelsGO[i].GetComponentsInChildren<Chart>())
             {
-                array.Add(chart);
+                charts.Add(chart);
             }
         }
 
@@ -409,11 +409,11 @@ public class SResultados : MonoBehaviour
             return;
         var titles = MultilanguageManager.multilanguageManager.GetTexts("Charts").Split(';');
         int current = 0;
-        for (int j = 0; j < array.Count; j++)
+        for (int j = 0; j < charts.Count; j++)
         {
             
-            array[j].chartData.series.Clear();
-            array[j].chartOptions.title.mainTitle = titles[current];
+            charts[j].chartData.series.Clear();
+            charts[j].chartOptions.title.mainTitle = titles[current];
 
             current++;
             
@@ -437,7 +437,7 @@ public class SResultados : MonoBehaviour
 
             // Only the three sagittal joints get the reference band shifted onto the patient's
             // overall mean.
-            SetChart(dataList, dataNames[j], array[j], true, (dataNames[j]=="cadera" || dataNames[j]=="rodilla" || dataNames[j] == "tobillo")); 
+            SetChart(dataList, dataNames[j], charts[j], true, (dataNames[j]=="cadera" || dataNames[j]=="rodilla" || dataNames[j] == "tobillo")); 
 
 
         }
@@ -691,7 +691,7 @@ public class SResultados : MonoBehaviour
             }
         }
 
-        string[] colums = new string[] { name + "Izq",  name + "Der"};
+        string[] columns = new string[] { name + "Izq",  name + "Der"};
 
         List<float[]> resultdata = new List<float[]>();
 
@@ -702,7 +702,7 @@ public class SResultados : MonoBehaviour
             IDbCommand dbcmd = dbconn.CreateCommand();
             // The column name is formatted straight into the SQL, while the age is bound as a
             // parameter.
-            string sqlQuery = string.Format("SELECT {0} FROM valoracionMarchaKinematics WHERE anios = $anios", colums[j]);
+            string sqlQuery = string.Format("SELECT {0} FROM valoracionMarchaKinematics WHERE anios = $anios", columns[j]);
             dbcmd.CommandText = sqlQuery;
 
             IDbDataParameter aniosV = dbcmd.CreateParameter();
@@ -1054,8 +1054,8 @@ public class SResultados : MonoBehaviour
     {
         IDbConnection dbconn = dbconnection.openConection();
 
-        SessionDAO pdao = new SessionDAO(dbconn);
-        List<Session> list = pdao.getAllfromOneUser(idPatient);
+        SessionDAO daoSession = new SessionDAO(dbconn);
+        List<Session> list = daoSession.getAllfromOneUser(idPatient);
         dbconn.Close();
         return list;
     }
@@ -1070,8 +1070,8 @@ public class SResultados : MonoBehaviour
     {
         IDbConnection dbconn = dbconnection.openConection();
 
-        SessionDAO pdao = new SessionDAO(dbconn);
-        Session session = pdao.getOne(idSession, idPatient);
+        SessionDAO daoSession = new SessionDAO(dbconn);
+        Session session = daoSession.getOne(idSession, idPatient);
         dbconn.Close();
         return session;
     }
@@ -1084,8 +1084,8 @@ public class SResultados : MonoBehaviour
     {
         IDbConnection dbconn = dbconnection.openConection();
 
-        SessionDAO pdao = new SessionDAO(dbconn);
-        pdao.addComment(Game_settings.game_Settings.patientActive.idPatient, Game_settings.game_Settings.session, comment);
+        SessionDAO daoSession = new SessionDAO(dbconn);
+        daoSession.addComment(Game_settings.game_Settings.patientActive.idPatient, Game_settings.game_Settings.session, comment);
         dbconn.Close();
     }
 
@@ -1182,11 +1182,11 @@ public class SResultados : MonoBehaviour
 
         }
         //final texts patient data
-        mean = Game_settings.game_Settings.patientActive.name + ";" +
+        patientData = Game_settings.game_Settings.patientActive.name + ";" +
             Game_settings.game_Settings.patientActive.birthdate + ";" +
             Game_settings.game_Settings.patientActive.weight + ";" +
             Game_settings.game_Settings.patientActive.height;
-        writer.WriteLine(mean);
+        writer.WriteLine(patientData);
 
         writer.Flush();
         writer.Close();
@@ -1291,7 +1291,7 @@ public class SResultados : MonoBehaviour
                 int newHeight = (int)(newWidth / texImageRatio);
 
                 sliced = Resize(sliced, newWidth, newHeight);
-                paths[i] = SaveTextureAsPNG(sliced, Application.persistentDataPath + "/Imagenes/", i + "_image");
+                paths[i] = SaveTextureAsJPG(sliced, Application.persistentDataPath + "/Imagenes/", i + "_image");
             }
         }
 
@@ -1352,9 +1352,8 @@ public class SResultados : MonoBehaviour
 
     }
 
-    public string SaveTextureAsPNG(Texture2D _texture, string _fullPath, string name)
+    public string SaveTextureAsJPG(Texture2D _texture, string _fullPath, string name)
     {
-        // The data is encoded as JPG, and the file is saved with a .jpg extension to match.
         byte[] _bytes = _texture.EncodeToJPG();
 
 

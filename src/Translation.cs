@@ -8,7 +8,7 @@ public class Translation : MonoBehaviour
 
     void Start()
     {
-        string[] languages = MultilanguageManager.multilanguageManager.GetTexts();
+        string[] sceneTexts = MultilanguageManager.multilanguageManager.GetTexts();
 
         for (int i = 0; i < texts.Length; i++)
         {
@@ -16,7 +16,7 @@ public class Translation : MonoBehaviour
                 continue;
             // Entry i+13 is used, so the text array needs at least texts.Length+13 entries; null
             // slots still use up their index.
-            texts[i].text = languages[i+13]; //id13
+            texts[i].text = sceneTexts[i+13]; //id13
         }
     }
 }

@@ -12,7 +12,7 @@ public class buscarUsuarios : MonoBehaviour  {
 
 
     private List<Patient> patientList;
-    private List<Patient> patientListFounded;
+    private List<Patient> patientListFound;
     private List<Button> buttonList = new List<Button>();
     private Patient patientSelected;
     private string userCharged = "";
@@ -185,7 +185,7 @@ public class buscarUsuarios : MonoBehaviour  {
 
         //Patient Admin Code
         PatientDAO patientAdmin = new PatientDAO(dbconn);
-        patientListFounded = patientAdmin.getByNameActives(name);
+        patientListFound = patientAdmin.getByNameActives(name);
         dbconn.Close();
     }
     public void buscarUsuarioInput()
@@ -207,7 +207,7 @@ public class buscarUsuarios : MonoBehaviour  {
         {
             setFoundPatientList(name);
 
-            Repaint(patientListFounded);
+            Repaint(patientListFound);
 
         }    
 
@@ -320,8 +320,8 @@ public class buscarUsuarios : MonoBehaviour  {
 
         IDbConnection connection = dbconnection.openConection();
 
-        SessionDAO sessionaAdmin = new SessionDAO(connection);
-        Session session = sessionaAdmin.addSession(idPatient);
+        SessionDAO sessionAdmin = new SessionDAO(connection);
+        Session session = sessionAdmin.addSession(idPatient);
         connection.Close();
 
         return session;

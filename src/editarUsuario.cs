@@ -84,20 +84,20 @@ public class editarUsuario : MonoBehaviour  {
         ddAnyo.ClearOptions();
         ddSexo.ClearOptions();
         panelDialog.SetActive(false);
-        string placeholdetext="";
+        string placeholderText="";
 
         // Any language other than English gets the Spanish placeholder.
         if (MultilanguageManager.multilanguageManager.currentLen == (int)MultilanguageManager.Languages.EN){
-            placeholdetext = "Click here to edit";
+            placeholderText = "Click here to edit";
         }
         else {
-            placeholdetext= "Pulsa aqui para editar";
+            placeholderText= "Pulsa aqui para editar";
         }
-        campoNombre.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
-        campoAltura.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
-        campoObervaciones.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
-        campoPatologia.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
-        campoPeso.placeholder.GetComponent<TextMeshProUGUI>().text = placeholdetext;
+        campoNombre.placeholder.GetComponent<TextMeshProUGUI>().text = placeholderText;
+        campoAltura.placeholder.GetComponent<TextMeshProUGUI>().text = placeholderText;
+        campoObervaciones.placeholder.GetComponent<TextMeshProUGUI>().text = placeholderText;
+        campoPatologia.placeholder.GetComponent<TextMeshProUGUI>().text = placeholderText;
+        campoPeso.placeholder.GetComponent<TextMeshProUGUI>().text = placeholderText;
         MultilanguageManager.multilanguageManager.setTextsCreateUser(texts, ddDia, ddMes, ddAnyo, ddSexo, 5);
         textDialog.text = MultilanguageManager.multilanguageManager.GetTexts()[34];
 
@@ -326,8 +326,8 @@ public class editarUsuario : MonoBehaviour  {
             peso = campoPeso.text;
             patologia = campoPatologia.text;
 
-            int a = Convert.ToInt32(altura);
-            int pes = Convert.ToInt32(peso);
+            int alturaInt = Convert.ToInt32(altura);
+            int pesoInt = Convert.ToInt32(peso);
 
 
 
@@ -347,7 +347,7 @@ public class editarUsuario : MonoBehaviour  {
             Debug.Log("Nombre " + nombreUsuario + " fecha: " + fecha + " Sexo: "+ sexoUsuario + " patologia: "+ patologia + " observaciones "+ observaciones);
             // Gender is stored as the dropdown index, not its text, and is restored the same way
             // in chargePatientEdit.
-            paciente = new Patient(id, nombreUsuario, fecha, sexoUser, patologia, a, pes, observaciones, activo);
+            paciente = new Patient(id, nombreUsuario, fecha, sexoUser, patologia, alturaInt, pesoInt, observaciones, activo);
 
             dbconn = dbconnection.openConection();
 

@@ -94,15 +94,14 @@ public class nuevoUsuario : MonoBehaviour
     /// </summary>
     public void dateChange()
     {
-        // Despite its name this holds the month dropdown index; 2 is February only if index 0 is a
-        // placeholder and January is 1.
-        int diaSel = ddMes.value;
+        // 2 is February only if index 0 of the month dropdown is a placeholder and January is 1.
+        int mesSel = ddMes.value;
         int anyoSel = ddAnyo.value;
         // With year index 0 the day list is left as it is.
         if (anyoSel != 0)
         {
             int AnyoSelected = int.Parse(ddAnyo.options[anyoSel].text);
-            if (diaSel == 2 && anyoSel != 0)
+            if (mesSel == 2 && anyoSel != 0)
             {
                 clearDay();
                 if ((AnyoSelected % 4 == 0) && (AnyoSelected % 100 != 0) || AnyoSelected % 400 == 0)
@@ -122,7 +121,7 @@ public class nuevoUsuario : MonoBehaviour
             }
             else
             {
-                switch (diaSel)
+                switch (mesSel)
                 {
                     case 4:
                     case 6:
@@ -289,8 +288,8 @@ public class nuevoUsuario : MonoBehaviour
     }
     public void buttonInsertPatient()
     {
-        bool goodReys = validateValues();
-        insertPatient(goodReys);
+        bool goodValues = validateValues();
+        insertPatient(goodValues);
     }
 
     /// <summary>
@@ -301,8 +300,8 @@ public class nuevoUsuario : MonoBehaviour
         UnityEngine.Debug.Log("paciente encontrado?"+name);
         bool encontrado = false;
         dbconn = dbconnection.openConection();
-        PatientDAO s1 = new PatientDAO(dbconn);
-        List<Patient> coincidencias=s1.getByName(name);
+        PatientDAO daoPatient = new PatientDAO(dbconn);
+        List<Patient> coincidencias=daoPatient.getByName(name);
         dbconn.Close();
         if (coincidencias.Count > 0){
             encontrado = true;

@@ -60,10 +60,10 @@ public class pdfBuilder : MonoBehaviour
         yield return StartCoroutine(PatientPage.newAddImage("FILE://" + background, 0, 0));
         yield return StartCoroutine(PatientPage.newAddImage("FILE://" + paths[0], xPos, yPos));
 
-        string[] languages = MultilanguageManager.multilanguageManager.GetTexts();
+        string[] texts = MultilanguageManager.multilanguageManager.GetTexts();
 
         // The title is the last entry of the localized texts.
-        addTitle(PatientPage, languages[languages.Length - 1]);
+        addTitle(PatientPage, texts[texts.Length - 1]);
 
         string logo = resourcespath + "/logo_informe.jpg";
         yield return StartCoroutine(PatientPage.newAddImage("FILE://" + logo, PatientPage.width - 250, PatientPage.height - 250));
@@ -75,10 +75,10 @@ public class pdfBuilder : MonoBehaviour
         for (int i = 1; i < paths.Length; i++)
         {
 
-            pdfPage TapPage = myDoc.addPage(width, height); //A4
+            pdfPage panelPage = myDoc.addPage(width, height); //A4
 
-            yield return StartCoroutine(TapPage.newAddImage("FILE://" + background, 0, 0));
-            yield return StartCoroutine(TapPage.newAddImage("FILE://" + paths[i], xPos, yPos));
+            yield return StartCoroutine(panelPage.newAddImage("FILE://" + background, 0, 0));
+            yield return StartCoroutine(panelPage.newAddImage("FILE://" + paths[i], xPos, yPos));
 
         }
 
@@ -96,12 +96,12 @@ public class pdfBuilder : MonoBehaviour
         return myDoc.addPage(842, 595); //A4
     }
 
-    private void addTitle(pdfPage page, string languages)
+    private void addTitle(pdfPage page, string title)
     {
         int height = 60;
         int width = 60;
         pdfTable myTable = new pdfTable();
-        myTable.tableHeader.addColumn(new pdfTableColumn(languages, predefinedAlignment.Center, page.width / 2 - width));
+        myTable.tableHeader.addColumn(new pdfTableColumn(title, predefinedAlignment.Center, page.width / 2 - width));
         myTable.tableHeaderStyle = new pdfTableRowStyle(predefinedFont.TimesRomanBold, 46, new sharpPDF.pdfColor("000000"), GARTARO_White);
         myTable.borderSize = 0;
         myTable.borderColor = GARTARO_White;
