@@ -328,8 +328,8 @@ public class ControladorUpperLimb : MonoBehaviour
                 stringresult += ";";
         }
         List<ParamCinem> paramCine = new List<ParamCinem>();
-        ResultsGait rug = new ResultsGait(gs.patientActive.idPatient, "", stringresult, gs.gs_exercise_results[gs.gs_id_exercise].resultRepetitionList.Count, gs.session, list, paramCine);
-        gs.gs_exercise_results[type].resultRepetitionList.Add(rug);
+        ResultsGait repetition = new ResultsGait(gs.patientActive.idPatient, "", stringresult, gs.gs_exercise_results[gs.gs_id_exercise].resultRepetitionList.Count, gs.session, list, paramCine);
+        gs.gs_exercise_results[type].resultRepetitionList.Add(repetition);
         gs.gs_exercise_results[type].repDone = true;
     }
 

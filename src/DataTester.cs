@@ -112,12 +112,12 @@ public class DataTester : MonoBehaviour
     /// Draws the first reference curve, the two averaged cycles, then the second reference curve,
     /// so series colour indexes follow that order.
     /// </summary>
-    private void SetChart(List<int>[] indexer, float[] data, ChartUtil.Chart chart)
+    private void SetChart(List<int>[] indexes, float[] data, ChartUtil.Chart chart)
     {
 
         chart.chartOptions.plotOptions.lineChartOption.enableShade = false;
 
-        List<float[]>[] cycles = getCycles(indexer, fullData.ToArray());
+        List<float[]>[] cycles = getCycles(indexes, fullData.ToArray());
 
         List<float[]> dataAge = getPatternValues(10, "caderaIzq");
         List<float[]> list = new List<float[]>();

@@ -41,11 +41,11 @@ public class Exercise
                 float[] res = new float[resultRepetitionList[0].resultsList.Count];
                 for (int i = 0; i < count; ++i)
                 {
-                    ResultsGait rug = resultRepetitionList[i];
-                    for (int j = 0; j < rug.resultsList.Count; ++j)
+                    ResultsGait repetition = resultRepetitionList[i];
+                    for (int j = 0; j < repetition.resultsList.Count; ++j)
                     {
-                        res[j] += rug.resultsList[j];
-                        if(rug.resultsList[j] > 0)
+                        res[j] += repetition.resultsList[j];
+                        if(repetition.resultsList[j] > 0)
                             counter[j]++;
                     }
                 }
@@ -72,10 +72,10 @@ public class Exercise
     public float[] GetLast()
     {
         float[] arr = new float[resultRepetitionList[resultRepetitionList.Count - 1].resultsList.Count];
-        ResultsGait rug = resultRepetitionList[resultRepetitionList.Count - 1];
-        for (int i = 0; i < rug.resultsList.Count; ++i)
+        ResultsGait repetition = resultRepetitionList[resultRepetitionList.Count - 1];
+        for (int i = 0; i < repetition.resultsList.Count; ++i)
         {
-            arr[i] = rug.resultsList[i];
+            arr[i] = repetition.resultsList[i];
         }
         return arr;
     }
